@@ -1,0 +1,5 @@
+using PurrLobby;
+
+public class EmptyView : View
+{
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class LocalLoadingScreenFinishEvent : MonoBehaviour
+{
+    private void Start()
+    {
+        LoadingScreen.StopAllLoading();
+    }
+}

@@ -1,0 +1,8 @@
+public enum MenuMessageType
+{
+    Kicked,
+    Banned,
+    Shutdown,
+    Offline,
+    VersionMismatch
+}

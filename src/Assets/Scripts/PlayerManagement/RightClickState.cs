@@ -1,0 +1,7 @@
+public enum RightClickState
+{
+    None,
+    Interact,
+    StartDrop,
+    Drop
+}

@@ -1,0 +1,31 @@
+using global::PurrNet.Modules;
+using Unity.Mathematics;
+using UnityEngine;
+using Object = UnityEngine.Object;
+using global::PurrNet.Logging;
+using global::PurrNet.Packing;
+using global::PurrNet.Pooling;
+using global::PurrNet.Transports;
+using global::PurrNet.StateMachine;
+using global::PurrNet.Prediction;
+using global::PurrNet.Prediction.StateMachine;
+using global::PurrNet.Prediction.Steering;
+using global::PurrNet.Prediction.Voxels;
+
+namespace PurrNet.CodeGen.Serializers
+{
+    [global::PurrNet.Packing.GeneratedByIL]
+    [global::UnityEngine.Scripting.Preserve]
+    public static partial class SwordStats_State_Serializer
+    {
+        [global::PurrNet.Packing.RegisterPackers(-1)]
+        internal static void Register_Type_Generated_PurrNet()
+        {
+            Packer<global::SwordStats.State>.RegisterWriter(Write);
+            DeltaPacker<global::SwordStats.State>.RegisterWriter(WriteDelta);
+            Packer<global::SwordStats.State>.RegisterReader(Read);
+            DeltaPacker<global::SwordStats.State>.RegisterReader(ReadDelta);
+            PurrEquality.Override<global::SwordStats.State>();
+        }
+    }
+}

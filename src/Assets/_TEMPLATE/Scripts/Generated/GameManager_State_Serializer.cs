@@ -1,0 +1,58 @@
+#pragma warning disable CS0169
+#pragma warning disable CS0168
+#pragma warning disable CS0162
+#pragma warning disable CS0219
+using System.Runtime.CompilerServices;
+using PurrNet.Packing;
+using PurrNet.Logging;
+using PurrNet;
+using UnityEngine.Scripting;
+#pragma warning disable CS0169
+#pragma warning disable CS0168
+#pragma warning disable CS0162
+#pragma warning disable CS0219
+namespace PurrNet.CodeGen.Serializers
+{
+[GeneratedByIL]
+[Preserve]
+public static class GameManager_State_Serializer
+{
+    [MethodImpl(MethodImplOptions.AggressiveInlining)]
+    public static void Write(BitPacker stream, global::GameManager.State value)
+    {
+    }
+    
+    [MethodImpl(MethodImplOptions.AggressiveInlining)]
+    public static void Read(BitPacker stream, ref global::GameManager.State value)
+    {
+    }
+    
+    [MethodImpl(MethodImplOptions.AggressiveInlining)]
+    public static bool WriteDelta(BitPacker stream, global::GameManager.State oldValue, global::GameManager.State value)
+    {
+        bool hasWrittenDelta = stream.WriteBit(false);
+        
+        return hasWrittenDelta;
+    }
+    
+    [MethodImpl(MethodImplOptions.AggressiveInlining)]
+    public static void ReadDelta(BitPacker stream, global::GameManager.State oldValue, ref global::GameManager.State value)
+    {
+        if (!stream.ReadBit())
+        {
+            value = oldValue;
+            return;
+        }
+    }
+    
+    [RegisterPackers(-1)]
+    internal static void Register_Type_Generated_PurrNet()
+    {
+        Packer<global::GameManager.State>.RegisterWriter(new WriteFunc<global::GameManager.State>(Write));
+        DeltaPacker<global::GameManager.State>.RegisterWriter(new DeltaWriteFunc<global::GameManager.State>(WriteDelta));
+        Packer<global::GameManager.State>.RegisterReader(new ReadFunc<global::GameManager.State>(Read));
+        DeltaPacker<global::GameManager.State>.RegisterReader(new DeltaReadFunc<global::GameManager.State>(ReadDelta));
+        PurrEquality.Override<global::GameManager.State>();
+    }
+}
+}

@@ -1,0 +1,42 @@
+using PurrNet.Prediction;
+using PurrNet.Prediction.StateMachine;
+using UnityEngine;
+
+public class SlimeIdleState : PredictedStateNode<SlimeIdleState.IdleState>
+{
+    [SerializeField] private PredictedRigidbody predictedRigidbody;
+    [SerializeField] private float playerDetectRadius;
+
+    public struct IdleState : IPredictedData<IdleState>
+    {
+        public void Dispose() {}
+
+        public IdleState Add(IdleState a, IdleState b)
+        {
+            IdleState d = a;
+            return d;
+        }
+
+        public IdleState Negate(IdleState a)
+        {
+            IdleState b = a;
+            return b;
+        }
+
+        public IdleState Scale(IdleState a, float b)
+        {
+            IdleState d = a;
+            return d;
+        }
+    }
+
+    public override void Enter()
+    {
+
+    }
+
+    protected override void StateSimulate(ref IdleState s, float delta)
+    {
+
+    }
+}
