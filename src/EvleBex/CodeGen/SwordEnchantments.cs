@@ -1,3 +1,4 @@
+using System.Runtime.CompilerServices;
 using PurrNet.Packing;
 using UnityEngine.Scripting;
 
@@ -7,6 +8,44 @@ namespace PurrNet.CodeGen.Serializers
 	[Preserve]
 	public static partial class SwordEnchantments_State_Serializer
 	{
+		[MethodImpl(MethodImplOptions.AggressiveInlining)]
+		public static void Write(BitPacker stream, SwordEnchantments.State value)
+		{
+			Packer<bool>.Write(stream, value.isEnchanted);
+			Packer<int>.Write(stream, (int)value.enchantmentType);
+		}
+
+		[MethodImpl(MethodImplOptions.AggressiveInlining)]
+		public static void Read(BitPacker stream, ref SwordEnchantments.State value)
+		{
+			Packer<bool>.Read(stream, ref value.isEnchanted);
+			Packer<int>.Read(stream, ref Unsafe.As<SwordEnchantments.EnchantmentType, int>(ref value.enchantmentType));
+		}
+
+		[MethodImpl(MethodImplOptions.AggressiveInlining)]
+		public static bool WriteDelta(BitPacker stream, SwordEnchantments.State oldValue, SwordEnchantments.State value)
+		{
+			int num = stream.AdvanceOneBitAndSet();
+			bool flag = DeltaPacker<bool>.WriteFunc(stream, oldValue.isEnchanted, value.isEnchanted);
+			flag |= DeltaPacker<int>.WriteFunc(stream, (int)oldValue.enchantmentType, (int)value.enchantmentType);
+			if (!flag) {
+				stream.ResetFlagAtAndMovePosition(num);
+				return false;
+			}
+			return true;
+		}
+
+		[MethodImpl(MethodImplOptions.AggressiveInlining)]
+		public static void ReadDelta(BitPacker stream, SwordEnchantments.State oldValue, ref SwordEnchantments.State value)
+		{
+			if (stream.ReadBit()) {
+				DeltaPacker<bool>.ReadFunc(stream, oldValue.isEnchanted, ref value.isEnchanted);
+				DeltaPacker<int>.ReadFunc(stream, (int)oldValue.enchantmentType, ref Unsafe.As<SwordEnchantments.EnchantmentType, int>(ref value.enchantmentType));
+				return;
+			}
+			value = oldValue;
+		}
+
 		[RegisterPackers(-1)]
 		internal static void Register_Type_Generated_PurrNet()
 		{

@@ -7,7 +7,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Scripting;
 using UnityEngine.UI;
-using Utils;
 
 [Preserve]
 public class PlayerChatManager : NetworkBehaviour

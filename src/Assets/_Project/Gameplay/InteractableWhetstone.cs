@@ -90,7 +90,7 @@ public class InteractableWhetstone : PredictedIdentity<InteractableWhetstone.Inp
                 {
                     state.queueGrind = false;
                     var stamina = player.Stamina;
-                    if (!stamina.HasStamina(staminaRequirement)) { return; }
+                    if (!stamina.HasStamina(staminaRequirement, true)) { return; }
                     stamina.ReduceStamina(staminaRequirement);
                     if (this.CanAnimate())
                     {

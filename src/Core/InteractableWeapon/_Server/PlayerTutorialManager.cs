@@ -29,7 +29,7 @@ public class PlayerTutorialManager : PredictedIdentity<PlayerTutorialManager.Sta
     [SerializeField] private TutorialElement handleTutorial;
     [SerializeField] private TutorialElement finalTutorial;
 
-    [Serializable] private struct TutorialElement
+    [Serializable] public struct TutorialElement
     {
         public string title;
         public string description;

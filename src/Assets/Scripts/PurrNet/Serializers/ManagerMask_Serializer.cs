@@ -18,6 +18,46 @@ namespace Crosstales.BWF.Model.Enum.PurrNet.CodeGen.Serializers
     [global::UnityEngine.Scripting.Preserve]
     public static partial class Crosstales_BWF_Model_Enum_ManagerMask_Serializer
     {
+        /// <summary>
+        /// Direct generated serializer for Crosstales.BWF.Model.Enum.ManagerMask.
+        /// Underlying type: int
+        /// </summary>
+        [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
+        public static void Write(global::PurrNet.Packing.BitPacker stream, global::Crosstales.BWF.Model.Enum.ManagerMask value)
+        {
+            global::PurrNet.Packing.Packer<int>.Write(stream, (int)value);
+        }
+        /// <summary>
+        /// Direct generated deserializer for Crosstales.BWF.Model.Enum.ManagerMask.
+        /// Underlying type: int
+        /// </summary>
+        [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
+        public static void Read(global::PurrNet.Packing.BitPacker stream, ref global::Crosstales.BWF.Model.Enum.ManagerMask value)
+        {
+            int underlying = default;
+            global::PurrNet.Packing.Packer<int>.Read(stream, ref underlying);
+            value = (global::Crosstales.BWF.Model.Enum.ManagerMask)underlying;
+        }
+        /// <summary>
+        /// Direct generated delta writer for Crosstales.BWF.Model.Enum.ManagerMask.
+        /// Underlying type: int
+        /// </summary>
+        [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
+        public static bool WriteDelta(global::PurrNet.Packing.BitPacker stream, global::Crosstales.BWF.Model.Enum.ManagerMask oldValue, global::Crosstales.BWF.Model.Enum.ManagerMask value)
+        {
+            return global::PurrNet.Packing.DeltaPacker<int>.WriteFunc(stream, (int)oldValue, (int)value);
+        }
+        /// <summary>
+        /// Direct generated delta reader for Crosstales.BWF.Model.Enum.ManagerMask.
+        /// Underlying type: int
+        /// </summary>
+        [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
+        public static void ReadDelta(global::PurrNet.Packing.BitPacker stream, global::Crosstales.BWF.Model.Enum.ManagerMask oldValue, ref global::Crosstales.BWF.Model.Enum.ManagerMask value)
+        {
+            int underlying = default;
+            global::PurrNet.Packing.DeltaPacker<int>.ReadFunc(stream, (int)oldValue, ref underlying);
+            value = (global::Crosstales.BWF.Model.Enum.ManagerMask)underlying;
+        }
         [global::PurrNet.Packing.RegisterPackers(-1)]
         internal static void Register_Type_Generated_PurrNet()
         {

@@ -5,7 +5,6 @@ using PurrNet.Pooling;
 using PurrNet.Prediction;
 using PurrNet.Prediction.StateMachine;
 using UnityEngine;
-using Utils;
 
 public class RoundRunningState : PredictedStateNode<RoundRunningState.RunningState>
 {

@@ -17,6 +17,53 @@ namespace PurrNet.CodeGen.Serializers
 [Preserve]
 public static partial class PlayerCameraData_State_Serializer
 {
+    [MethodImpl(MethodImplOptions.AggressiveInlining)]
+    public static void Write(BitPacker stream, global::PlayerCameraData.State value)
+    {
+        Packer<UnityEngine.Vector3>.Write(stream, value.CameraForward);
+        Packer<UnityEngine.Vector3>.Write(stream, value.CameraPosition);
+    }
+    
+    [MethodImpl(MethodImplOptions.AggressiveInlining)]
+    public static void Read(BitPacker stream, ref global::PlayerCameraData.State value)
+    {
+        Packer<UnityEngine.Vector3>.Read(stream, ref value.CameraForward);
+        Packer<UnityEngine.Vector3>.Read(stream, ref value.CameraPosition);
+    }
+    
+    [MethodImpl(MethodImplOptions.AggressiveInlining)]
+    public static bool WriteDelta(BitPacker stream, global::PlayerCameraData.State oldValue, global::PlayerCameraData.State value)
+    {
+        var flagPosition = stream.AdvanceOneBitAndSet();
+        
+        var wroteDelta = DeltaPacker<UnityEngine.Vector3>.WriteFunc(stream, oldValue.CameraForward, value.CameraForward);
+        wroteDelta |= DeltaPacker<UnityEngine.Vector3>.WriteFunc(stream, oldValue.CameraPosition, value.CameraPosition);
+        
+        if(!wroteDelta)
+        {
+            stream.ResetFlagAtAndMovePosition(flagPosition);
+            return false;
+        }
+        return true;
+    }
+    
+    [MethodImpl(MethodImplOptions.AggressiveInlining)]
+    public static void ReadDelta(BitPacker stream, global::PlayerCameraData.State oldValue, ref global::PlayerCameraData.State value)
+    {
+        var hasDelta = stream.ReadBit();
+        
+        if (hasDelta)
+        {
+            DeltaPacker<UnityEngine.Vector3>.ReadFunc(stream, oldValue.CameraForward, ref value.CameraForward);
+            DeltaPacker<UnityEngine.Vector3>.ReadFunc(stream, oldValue.CameraPosition, ref value.CameraPosition);
+        }
+        else
+        {
+            value = oldValue;
+            return;
+        }
+    }
+    
     [RegisterPackers(-1)]
     internal static void Register_Type_Generated_PurrNet()
     {

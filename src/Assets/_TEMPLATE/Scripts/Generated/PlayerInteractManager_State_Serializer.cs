@@ -17,6 +17,53 @@ namespace PurrNet.CodeGen.Serializers
 [Preserve]
 public static partial class PlayerInteractManager_State_Serializer
 {
+    [MethodImpl(MethodImplOptions.AggressiveInlining)]
+    public static void Write(BitPacker stream, global::PlayerInteractManager.State value)
+    {
+        Packer<System.Nullable<PurrNet.Prediction.PredictedComponentID>>.Write(stream, value.heldItem);
+        Packer<System.Nullable<PurrNet.Prediction.PredictedComponentID>>.Write(stream, value.tempInteractable);
+    }
+    
+    [MethodImpl(MethodImplOptions.AggressiveInlining)]
+    public static void Read(BitPacker stream, ref global::PlayerInteractManager.State value)
+    {
+        Packer<System.Nullable<PurrNet.Prediction.PredictedComponentID>>.Read(stream, ref value.heldItem);
+        Packer<System.Nullable<PurrNet.Prediction.PredictedComponentID>>.Read(stream, ref value.tempInteractable);
+    }
+    
+    [MethodImpl(MethodImplOptions.AggressiveInlining)]
+    public static bool WriteDelta(BitPacker stream, global::PlayerInteractManager.State oldValue, global::PlayerInteractManager.State value)
+    {
+        var flagPosition = stream.AdvanceOneBitAndSet();
+        
+        var wroteDelta = DeltaPacker<System.Nullable<PurrNet.Prediction.PredictedComponentID>>.WriteFunc(stream, oldValue.heldItem, value.heldItem);
+        wroteDelta |= DeltaPacker<System.Nullable<PurrNet.Prediction.PredictedComponentID>>.WriteFunc(stream, oldValue.tempInteractable, value.tempInteractable);
+        
+        if(!wroteDelta)
+        {
+            stream.ResetFlagAtAndMovePosition(flagPosition);
+            return false;
+        }
+        return true;
+    }
+    
+    [MethodImpl(MethodImplOptions.AggressiveInlining)]
+    public static void ReadDelta(BitPacker stream, global::PlayerInteractManager.State oldValue, ref global::PlayerInteractManager.State value)
+    {
+        var hasDelta = stream.ReadBit();
+        
+        if (hasDelta)
+        {
+            DeltaPacker<System.Nullable<PurrNet.Prediction.PredictedComponentID>>.ReadFunc(stream, oldValue.heldItem, ref value.heldItem);
+            DeltaPacker<System.Nullable<PurrNet.Prediction.PredictedComponentID>>.ReadFunc(stream, oldValue.tempInteractable, ref value.tempInteractable);
+        }
+        else
+        {
+            value = oldValue;
+            return;
+        }
+    }
+    
     [RegisterPackers(-1)]
     internal static void Register_Type_Generated_PurrNet()
     {

@@ -79,7 +79,7 @@ public class InteractableHammer : PredictedIdentity<InteractableHammer.Input, In
                     hasHit = true;
                     // Only play animation and sound on visual tick, and enache if its hot or not
 
-                    if (CanAnimate())
+                    if (this.CanAnimate())
                     {
                         AudioManager.instance.Play("Hammer", transform);
                         
@@ -160,7 +160,7 @@ public class InteractableHammer : PredictedIdentity<InteractableHammer.Input, In
                 state.HammerChargeTime = 0;
 
                 Random.InitState((int)predictionManager.random.seed);
-                if (CanAnimate())
+                if (this.CanAnimate())
                 {
                     player.Visuals.SetTrigger(StartChargingHammer);
                 }
@@ -171,7 +171,7 @@ public class InteractableHammer : PredictedIdentity<InteractableHammer.Input, In
         {
             state.ChargingHammer = false;
             
-            if (CanAnimate())
+            if (this.CanAnimate())
             {
                 if (PlayerManager.players.ContainsKey((ulong)owner.Value.id))
                 {
@@ -205,7 +205,7 @@ public class InteractableHammer : PredictedIdentity<InteractableHammer.Input, In
                 {
                     state.ChargingHammer = false;
                     // Start animation
-                    if (CanAnimate())
+                    if (this.CanAnimate())
                     {
                         PlayerManager.players[owner.Value.id.value].Visuals.SetTrigger(StopChargingHammer);
                     }

@@ -1,0 +1,154 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+// Entry point: sets up the engine's part, runs the loop at 60 fps and takes console commands between frames.
+public static partial class Host
+{
+    public const float Dt = 1 / 60f;
+
+    // Fresh start (also for tests): every object destroyed, assets and scenes rebuilt, the given scene loaded.
+    public static void Start(string scene = "Main Menu")
+    {
+        EngineLoop.Reset();
+        prefabs.Clear();
+        EngineLoop.Build(() => { BuildData(); BuildG2(); BuildPlayer(); Managers(); });
+        RegisterScenes();
+        SceneManager.LoadSceneAsync(scene);
+        EngineLoop.Frame(Dt);
+    }
+
+    public static void Run(float seconds)
+    {
+        for (float t = 0; t < seconds - 1e-4f && !EngineLoop.quitRequested; t += Dt) Frame();
+    }
+
+    static readonly List<InputAction> released = new();
+    public static void Frame()
+    {
+        EngineLoop.Frame(Dt);
+        foreach (var a in released) if (a.name is "Pitch" or "Yaw") a.SetValue(0); else a.Release();
+        released.Clear();
+    }
+
+    static InputAction Find(string key) =>
+        input.FindActionMap("Player").FindAction(actionKeys.FirstOrDefault(k => k.Value == key.ToLowerInvariant()).Key ?? key);
+
+    // press/release an action (by name or its key) or a keyboard key; tap = press for one frame.
+    public static void Key(string key, bool down, bool tap = false)
+    {
+        var a = Find(key);
+        if (a != null)
+        {
+            if (down) a.Press(); else a.Release();
+            if (tap) released.Add(a);
+            return;
+        }
+        var k = Keyboard.current[key];
+        if (down) k.Press(); else k.Release();
+        if (tap) { Frame(); k.Release(); }
+    }
+
+    public static void Look(float dx, float dy)
+    {
+        Action("Yaw").SetValue(dx); Action("Pitch").SetValue(dy);
+        released.Add(Action("Yaw")); released.Add(Action("Pitch"));
+    }
+
+    static IEnumerable<GameObject> Live() =>
+        ((IEnumerable<GameObject>)typeof(GameObject).GetProperty("allLive", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))
+        .Where(g => g.activeInHierarchy);
+
+    public static string Path(Transform t) => t.parent ? Path(t.parent) + "/" + t.name : t.name;
+
+    // Clicks an active, interactable button by its path (or the end of it), as the pointer would.
+    public static bool Click(string path)
+    {
+        var b = Live().Select(g => g.GetComponent<Button>()).FirstOrDefault(b => b && b.IsInteractable() &&
+            (Path(b.transform) == path || Path(b.transform).EndsWith("/" + path)));
+        if (!b) return false;
+        return EventSystem.Click(b.gameObject);
+    }
+
+    // Types into the chat: opens it if closed, fills the field, sends with Enter.
+    public static void Type(string text)
+    {
+        var f = Live().Select(g => g.GetComponent<TMP_InputField>()).FirstOrDefault(f => f);
+        if (!f) { Key("ToggleTyping", true, true); Frame(); f = Live().Select(g => g.GetComponent<TMP_InputField>()).FirstOrDefault(f => f); }
+        if (!f) return;
+        f.text = text;
+        Key("ToggleTyping", true, true);
+        Frame();
+    }
+
+    public static string Screen()
+    {
+        var w = new StringWriter();
+        w.WriteLine("scene: " + SceneManager.GetActiveScene().name);
+        foreach (var p in PlayerManager.players.Values) if (p) w.WriteLine($"player {p.currentState.username} at {p.transform.position}");
+        foreach (var g in Live())
+        {
+            if (g.GetComponent<TMP_Text>() is { } t && !string.IsNullOrEmpty(t.text)) w.WriteLine($"{Path(g.transform)}: {t.text}");
+            if (g.GetComponent<Slider>() is { } s) w.WriteLine($"{Path(g.transform)}: [{s.value:0.##}]");
+        }
+        return w.ToString();
+    }
+
+    static float waiting;
+    static void Command(string line)
+    {
+        var p = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+        if (p.Length == 0 || p[0].StartsWith('#')) return;
+        var arg = p.Length > 1 ? p[1] : "";
+        float F(int i) => float.Parse(arg.Split(' ', StringSplitOptions.RemoveEmptyEntries)[i], CultureInfo.InvariantCulture);
+        switch (p[0])
+        {
+            case "press": Key(arg, true); break;
+            case "release": Key(arg, false); break;
+            case "tap": Key(arg, true, true); waiting = 1e-4f; break;
+            case "look": Look(F(0), F(1)); waiting = 1e-4f; break;
+            case "click": if (!Click(arg)) Console.WriteLine("no button: " + arg); break;
+            case "type": Type(arg); break;
+            case "wait": waiting = F(0); break;
+            case "screen": Console.Write(Screen()); break;
+            case "quit": EngineLoop.quitRequested = true; break;
+            default: Console.WriteLine("commands: press|release|tap <action|key>, look <dx> <dy>, click <path>, type <text>, wait <s>, screen, quit"); break;
+        }
+    }
+
+    public static void Main(string[] args)
+    {
+        var lines = new BlockingCollection<string>();
+        var scene = "Main Menu";
+        for (int i = 0; i < args.Length; i++)
+            if (args[i] == "--script") foreach (var l in File.ReadAllLines(args[++i])) lines.Add(l);
+            else scene = args[i];
+        new Thread(() => { for (string l; (l = Console.ReadLine()) != null;) lines.Add(l); lines.Add("quit"); }) { IsBackground = true }.Start();
+        Start(scene);
+        var clock = Stopwatch.StartNew();
+        long frames = 0;
+        while (!EngineLoop.quitRequested)
+        {
+            while (waiting <= 0 && lines.TryTake(out var l))
+            {
+                try { Command(l); } catch (Exception e) { Console.WriteLine(e.Message); }
+                if (EngineLoop.quitRequested) return;
+            }
+            Frame();
+            waiting -= Dt;
+            if (++frames * Dt * 1000 > clock.ElapsedMilliseconds) Thread.Sleep((int)(frames * Dt * 1000 - clock.ElapsedMilliseconds));
+        }
+    }
+}

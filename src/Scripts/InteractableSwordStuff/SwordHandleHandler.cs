@@ -1,0 +1,11 @@
+using PurrNet.Prediction;
+
+public class SwordHandleHandler : PredictedIdentity<SwordHandleHandler.State>
+{
+    public struct State : IPredictedData<State>
+    {
+        public bool HasHandle;
+
+        public void Dispose() { }
+    }
+}

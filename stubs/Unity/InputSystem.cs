@@ -1,0 +1,102 @@
+// Stand-in for the Unity Input System: named actions and keyboard keys that the host presses instead of a device.
+// Host entry points:
+//   var asset = ScriptableObject.CreateInstance<InputActionAsset>(); asset.AddActionMap("Player").AddAction("Jump");
+//   InputAction.Press() / Release() / SetValue(float): IsPressed and ReadValue change at once, started/performed/canceled
+//     fire at once while the action is enabled, WasPressedThisFrame / WasReleasedThisFrame are true during the next frame.
+//   Keyboard.current["k"].Press() / Release(): keys by name (kKey is "k", tabKey is "tab"), same timing.
+using System;
+using System.Collections.Generic;
+using UnityEngine.InputSystem.Controls;
+
+namespace UnityEngine.InputSystem
+{
+    public class InputActionAsset : ScriptableObject
+    {
+        readonly List<InputActionMap> maps = new();
+        public InputActionMap AddActionMap(string name) { var m = new InputActionMap(name); maps.Add(m); return m; }
+        public InputActionMap FindActionMap(string nameOrId, bool throwIfNotFound = false) =>
+            maps.Find(m => string.Equals(m.name, nameOrId, StringComparison.OrdinalIgnoreCase))
+            ?? (throwIfNotFound ? throw new ArgumentException($"Cannot find action map '{nameOrId}'") : null);
+    }
+
+    public class InputActionMap
+    {
+        readonly List<InputAction> actions = new();
+        public string name { get; }
+        public InputActionMap(string name) => this.name = name;
+        public InputAction AddAction(string name) { var a = new InputAction(name); actions.Add(a); return a; }
+        public InputAction FindAction(string actionNameOrId, bool throwIfNotFound = false) =>
+            actions.Find(a => string.Equals(a.name, actionNameOrId, StringComparison.OrdinalIgnoreCase))
+            ?? (throwIfNotFound ? throw new ArgumentException($"Cannot find action '{actionNameOrId}'") : null);
+    }
+
+    public class InputAction
+    {
+        public struct CallbackContext
+        {
+            public InputAction action { get; internal set; }
+            public TValue ReadValue<TValue>() where TValue : struct => action.ReadValue<TValue>();
+        }
+
+        readonly ButtonControl state = new();
+        public string name { get; }
+        public bool enabled { get; private set; }
+        public event Action<CallbackContext> started, performed, canceled;
+        public InputAction(string name = null) => this.name = name;
+
+        public void Enable() => enabled = true;
+        public void Disable()
+        {
+            if (enabled && state.value != 0) canceled?.Invoke(new CallbackContext { action = this });
+            enabled = false;
+        }
+        public bool IsPressed() => enabled && state.isPressed;
+        public bool WasPressedThisFrame() => enabled && state.wasPressedThisFrame;
+        public bool WasReleasedThisFrame() => enabled && state.wasReleasedThisFrame;
+        public TValue ReadValue<TValue>() where TValue : struct => (TValue)(object)(enabled ? state.value : 0f);
+
+        public void Press() => SetValue(1);
+        public void Release() => SetValue(0);
+        public void SetValue(float value)
+        {
+            float old = state.value;
+            state.Set(value);
+            if (!enabled || old == value) return;
+            var c = new CallbackContext { action = this };
+            if (old == 0) started?.Invoke(c);
+            if (value != 0) performed?.Invoke(c); else canceled?.Invoke(c);
+        }
+    }
+
+    public class Keyboard
+    {
+        readonly Dictionary<string, KeyControl> keys = new(StringComparer.OrdinalIgnoreCase);
+        public static Keyboard current { get; } = new();
+        public KeyControl this[string key] => keys.TryGetValue(key, out var k) ? k : keys[key] = new KeyControl();
+        public KeyControl kKey => this["k"];
+        public KeyControl tabKey => this["tab"];
+    }
+}
+
+namespace UnityEngine.InputSystem.Controls
+{
+    public class ButtonControl
+    {
+        internal float value;
+        int down = -1, up = -1;
+        // The frame loop counts the frame up as it starts, so a change between frames shows in the next one.
+        internal void Set(float v)
+        {
+            bool was = isPressed;
+            value = v;
+            if (isPressed != was) { if (was) up = Time.frameCount + 1; else down = Time.frameCount + 1; }
+        }
+        public bool isPressed => Math.Abs(value) >= 0.5f;
+        public bool wasPressedThisFrame => down == Time.frameCount;
+        public bool wasReleasedThisFrame => up == Time.frameCount;
+        public void Press() => Set(1);
+        public void Release() => Set(0);
+    }
+
+    public class KeyControl : ButtonControl { }
+}
