@@ -1,4 +1,3 @@
-using System;
 using PurrNet.Prediction;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -31,7 +30,7 @@ public static partial class Host
     static void Map(int variant, bool training)
     {
         SceneBasics(true);
-        var dbg = UnityEngine.Object.FindFirstObjectByType<DebugTools>();
+        var dbg = debug;
         if (training)
         {
             dbg.DontWaitForPlayers = dbg.DontEndGame = true;

@@ -147,6 +147,6 @@ public static partial class Host
         Vis<MeshRenderer>(g, "Model");
         Body(g, true);
         var o = Add<BouncyObject>(g);
-        Set(o, "bounceAmount", 20f); Set(o, "BounceParticles", Fx<ParticleSystem>("Bounce Particles"));
+        Set(o, "bounceAmount", 12f); Set(o, "BounceParticles", Fx<ParticleSystem>("Bounce Particles"));
     }
 }

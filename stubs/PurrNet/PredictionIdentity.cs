@@ -64,8 +64,8 @@ namespace PurrNet.Prediction
 
         internal void DoLateAwake()
         {
-            Init();
             LateAwake();
+            Init();
             if (_owner.HasValue) OnViewOwnerChanged(null, _owner);
         }
 

@@ -52,9 +52,7 @@ namespace UnityEngine
         {
             Install();
             Time.frameCount++;
-            Time.unscaledDeltaTime = dt;
-            Time.unscaledTime += dt;
-            Time.dt = dt * Time.timeScale;
+            Time.dt = dt;
             Time.t += Time.dt;
             SceneManager.ProcessPending();
             foreach (var b in behaviours.ToArray())
@@ -291,16 +289,12 @@ namespace UnityEngine
         internal static bool inFixed;
         public static float deltaTime => inFixed ? fixedDeltaTime : dt;
         public static float time => (float)(inFixed ? ft : t);
-        public static float fixedTime => (float)ft;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float timeScale { get; set; } = 1;
-        public static float unscaledDeltaTime { get; internal set; }
-        public static float unscaledTime { get; internal set; }
         public static int frameCount { get; internal set; }
         internal static void Reset()
         {
             t = ft = 0; dt = 0; inFixed = false;
-            fixedDeltaTime = 0.02f; timeScale = 1; unscaledDeltaTime = unscaledTime = 0; frameCount = 0;
+            fixedDeltaTime = 0.02f; frameCount = 0;
         }
     }
 

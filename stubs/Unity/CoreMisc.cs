@@ -13,7 +13,6 @@ namespace UnityEngine
     public sealed class HeaderAttribute : PropertyAttribute { public HeaderAttribute(string header) { } }
     public sealed class SpaceAttribute : PropertyAttribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
     public sealed class RangeAttribute : PropertyAttribute { public RangeAttribute(float min, float max) { } }
-    public sealed class TooltipAttribute : PropertyAttribute { public TooltipAttribute(string tooltip) { } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public sealed class RequireComponent : Attribute
     {
@@ -107,7 +106,6 @@ namespace UnityEngine
         }
         public static bool HasKey(string key) => P.ContainsKey(key);
         public static void DeleteKey(string key) => P.Remove(key);
-        public static void DeleteAll() => P.Clear();
         public static void SetInt(string key, int value) => P[key] = value;
         public static void SetFloat(string key, float value) => P[key] = value;
         public static void SetString(string key, string value) => P[key] = value ?? "";

@@ -26,14 +26,12 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) => Destroy(obj, 0);
         public static void Destroy(Object obj, float t) { if (!Dead(obj)) EngineLoop.QueueDestroy(obj, t); }
-        public static void DestroyImmediate(Object obj) => EngineLoop.DestroyNow(obj);
         public static void DontDestroyOnLoad(Object obj)
         {
             var g = obj as GameObject ?? (obj as Component)?.gameObject;
             if (g) g.transform.root.gameObject.dontDestroy = true;
         }
         public static T FindFirstObjectByType<T>() where T : Object => FindAll<T>().FirstOrDefault();
-        public static T FindAnyObjectByType<T>() where T : Object => FindFirstObjectByType<T>();
         internal static IEnumerable<T> FindAll<T>(bool includeInactive = false) where T : Object =>
             GameObject.allLive.Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.components).OfType<T>();
 
@@ -169,7 +167,6 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine) => EngineLoop.StartCoroutine(this, routine);
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.stopped = true; }
-        public void StopAllCoroutines() => EngineLoop.StopCoroutines(this);
     }
 
     public class ScriptableObject : Object
@@ -246,8 +243,6 @@ namespace UnityEngine
             var v = Quaternion.Inverse(lr) * ((_parent is null ? p : _parent.InverseTransformPoint(p)) - lp);
             return new(ls.x == 0 ? 0 : v.x / ls.x, ls.y == 0 ? 0 : v.y / ls.y, ls.z == 0 ? 0 : v.z / ls.z);
         }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
         internal void CopyLocal(Transform o) { lp = o.lp; lr = o.lr; ls = o.ls; }
     }
 

@@ -10,8 +10,7 @@ namespace UnityEngine
     {
         public bool isDone { get; private set; }
         public float progress => isDone ? 1 : 0;
-        public event Action<AsyncOperation> completed;
-        internal void Finish() { isDone = true; completed?.Invoke(this); }
+        internal void Finish() => isDone = true;
         internal static AsyncOperation Done() { var o = new AsyncOperation(); o.Finish(); return o; }
     }
 }
@@ -24,7 +23,6 @@ namespace UnityEngine.SceneManagement
     {
         internal int handle;
         public string name { get; internal set; }
-        public bool IsValid() => handle != 0;
         public bool Equals(Scene o) => handle == o.handle;
         public override bool Equals(object o) => o is Scene s && Equals(s);
         public override int GetHashCode() => handle;
