@@ -42,6 +42,7 @@ public static partial class Host
         Application.version = Version;
         for (int i = 0; i < layers.Length; i++) LayerMask.SetLayerName(i, layers[i]);
         LayerMask.SetLayerName(EnemyLayer, "Enemy");
+        Physics.IgnoreLayerCollision(9, 7); Physics.IgnoreLayerCollision(9, 9); Physics.IgnoreLayerCollision(3, 7);
 
         input = ScriptableObject.CreateInstance<InputActionAsset>();
         var map = input.AddActionMap("Player");

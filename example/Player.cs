@@ -90,6 +90,7 @@ public static partial class Host
         var ownerAnimator = Add<Animator>(arms);
         var armsMesh = Skin(arms, "Arms", "Player");
         var ownerSlot = Go(arms, "Item Slot").transform;
+        ownerSlot.localPosition = new Vector3(.35f, -.3f, .6f);
         var ownerHammer = Off(arms, "Hammer"); var ownerStone = Off(arms, "Whetstone");
         var ownerRig = Add<Rig>(arms, "Rig");
         var ownerFingers = Fingers(arms, "Rig/Finger Targets");
@@ -154,7 +155,7 @@ public static partial class Host
         var field = Add<TMP_InputField>(Off(chatUi, "Input Field"));
 
         Set(manager, "usernameText", nameTag);
-        Set(move, "midAirDrag", 1f); Set(move, "fallSpeed", 5f); Set(move, "midairGravityLerp", 5f); Set(move, "slopeGravityMultiplier", 30f);
+        Set(move, "midAirDrag", 1f); Set(move, "fallSpeed", 5f); Set(move, "jumpSpeed", 7f); Set(move, "midairGravityLerp", 5f); Set(move, "slopeGravityMultiplier", 30f);
         Set(move, "jumpParticles", Fx<ParticleSystem>("Jump Particles")); Set(move, "splashParticles", Fx<ParticleSystem>("Splash Particles"));
         Set(move, "speedMushroomDisplay", speedShroom); Set(move, "freezeParticles", frost); Set(move, "freezeVolume", Volume("Freeze Volume"));
 

@@ -56,12 +56,19 @@ public static partial class Host
         c.colorData = Array.ConvertAll(new[] { "Red", "Blue", "Green", "Yellow", "Gold" },
             n => new ColorData { id = n, material = Mat("Player " + n), overrideColor = Color.white, steamAchievement = n == "Gold" ? "WINS" : "" });
         c.eyesData = Array.ConvertAll(new[] { "Normal", "Happy", "Angry" }, n => new EyesData { id = n, eyes = Mat("Eyes " + n), steamAchievement = "" });
-        c.mouthData = Array.ConvertAll(new[] { "Smile", "Frown", "Open" }, n => new MouthData { id = n, mouth = Mat("Mouth " + n), steamAchievement = "" });
+        c.mouthData = Array.ConvertAll(new[] { "Smile", "Frown", "Open" }, n => new MouthData { id = n, mouth = Mat("Mouth " + n), mouthPreset = Preset(n), steamAchievement = "" });
         c.hatData = Array.ConvertAll(new[] { "None", "Helmet", "Crown" }, n => new HatData { id = n, hat = GameObject.NewPrefab("Hat " + n), steamAchievement = n == "Crown" ? "NO_DIE" : "" });
         c.bodyData = Array.ConvertAll(new[] { "Default", "Apron", "Armor" }, n => new BodyData { id = n, bodyMesh = new Mesh { name = n }, recolor = n != "Default", steamAchievement = "" });
 
         mapDatabase = ScriptableObject.CreateInstance<MapDatabase>();
         mapDatabase.maps = mapNames;
+    }
+
+    static PurrNet.Voice.LipSync.PhonemeSpritePreset Preset(string n)
+    {
+        var p = ScriptableObject.CreateInstance<PurrNet.Voice.LipSync.PhonemeSpritePreset>();
+        p.name = n;
+        return p;
     }
 
     static Gradient Grad(params Color[] cs)

@@ -67,7 +67,7 @@ public static partial class Host
         released.Add(Action("Yaw")); released.Add(Action("Pitch"));
     }
 
-    static IEnumerable<GameObject> Live() =>
+    public static IEnumerable<GameObject> Live() =>
         ((IEnumerable<GameObject>)typeof(GameObject).GetProperty("allLive", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))
         .Where(g => g.activeInHierarchy);
 
@@ -80,6 +80,15 @@ public static partial class Host
             (Path(b.transform) == path || Path(b.transform).EndsWith("/" + path)));
         if (!b) return false;
         return EventSystem.Click(b.gameObject);
+    }
+
+    // Drags a slider or picks a dropdown option by its path (or the end of it), as the pointer would.
+    public static bool Slide(string path, float value)
+    {
+        var g = Live().FirstOrDefault(g => (g.GetComponent<Slider>() || g.GetComponent<TMP_Dropdown>()) && (Path(g.transform) == path || Path(g.transform).EndsWith("/" + path)));
+        if (!g || EventSystem.current == null) return false;
+        if (g.GetComponent<Slider>() is { } s) s.value = value; else g.GetComponent<TMP_Dropdown>().value = (int)value;
+        return true;
     }
 
     // Types into the chat: opens it if closed, fills the field, sends with Enter.
@@ -102,6 +111,7 @@ public static partial class Host
         {
             if (g.GetComponent<TMP_Text>() is { } t && !string.IsNullOrEmpty(t.text)) w.WriteLine($"{Path(g.transform)}: {t.text}");
             if (g.GetComponent<Slider>() is { } s) w.WriteLine($"{Path(g.transform)}: [{s.value:0.##}]");
+            if (g.GetComponent<TMP_Dropdown>() is { options.Count: > 0 } d) w.WriteLine($"{Path(g.transform)}: <{d.options[d.value].text}>");
         }
         return w.ToString();
     }
@@ -121,10 +131,13 @@ public static partial class Host
             case "look": Look(F(0), F(1)); waiting = 1e-4f; break;
             case "click": if (!Click(arg)) Console.WriteLine("no button: " + arg); break;
             case "type": Type(arg); break;
+            case "slide": if (!Slide(arg[..arg.LastIndexOf(' ')], F(arg.Split(' ').Length - 1))) Console.WriteLine("no slider: " + arg); break;
+            case "overlay": SteamManager.SetOverlay(arg == "on"); break;
+            case "mics": PurrNet.Voice.AudioDevices.SetDevices(arg.Split(',', StringSplitOptions.RemoveEmptyEntries)); break;
             case "wait": waiting = F(0); break;
             case "screen": Console.Write(Screen()); break;
             case "quit": EngineLoop.quitRequested = true; break;
-            default: Console.WriteLine("commands: press|release|tap <action|key>, look <dx> <dy>, click <path>, type <text>, wait <s>, screen, quit"); break;
+            default: Console.WriteLine("commands: press|release|tap <action|key>, look <dx> <dy>, click <path>, slide <path> <value>, type <text>, overlay on|off, mics <a,b>, wait <s>, screen, quit"); break;
         }
     }
 

@@ -1,34 +1,277 @@
+using System.Collections.Generic;
 using System.Linq;
+using PurrLobby;
 using PurrNet;
+using PurrNet.Prediction;
+using PurrNet.Prediction.StateMachine;
 using PurrNet.Transports;
+using TMPro;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
-using Xunit.Abstractions;
 
+// J1-J6: start, authentication, ready-up shrine, match flow, kick and ban, spectating.
 public class NetworkAndMatchTests
 {
-    readonly ITestOutputHelper o;
-    public NetworkAndMatchTests(ITestOutputHelper o) => this.o = o;
-
-    static NetworkManager Client()
+    // A second game instance (a clone: Steam id 2) joining the host; version: the build it was made with.
+    static NetworkManager Client(string version = null, bool menu = false)
     {
-        var g = new GameObject("Client");
-        var nm = g.AddComponent<NetworkManager>();
-        nm.transport = g.AddComponent<LocalTransport>();
-        Host.Set(g.AddComponent<GameAuthenticator>(), "_manager", nm);
+        NetworkManager nm = null;
+        EngineLoop.Build(() =>
+        {
+            var g = new GameObject("Client");
+            nm = g.AddComponent<NetworkManager>();
+            nm.transport = g.AddComponent<LocalTransport>();
+            Host.Set(g.AddComponent<GameAuthenticator>(), "_manager", nm);
+            if (menu) { var b = g.AddComponent<MoveBackToMenuOnDisconnect>(); Host.Set(b, "networkManager", nm); Host.Set(b, "_targetScene", "Main Menu"); }
+        });
         Host.Frame();
+        var (v, c) = (Application.version, PurrNet.Utils.ApplicationContext.isClone);
+        (Application.version, PurrNet.Utils.ApplicationContext.isClone) = (version ?? v, true);
         nm.StartClient();
+        for (int i = 0; i < 30 && nm.clientState == ConnectionState.Connecting; i++) Host.Frame();
+        (Application.version, PurrNet.Utils.ApplicationContext.isClone) = (v, c);
         return nm;
     }
 
-    [Fact]
-    public void Explore()
+    static T Find<T>() where T : Object => Object.FindFirstObjectByType<T>();
+    static string Scene => SceneManager.GetActiveScene().name;
+    static IEnumerable<GameObject> All => (IEnumerable<GameObject>)typeof(GameObject).GetProperty("allLive", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+    static GameObject Ui(string path) => All.First(g => Host.Path(g.transform).EndsWith(path));
+    static int Ores => All.Count(g => g.GetComponent<InteractableOre>());
+    static PlayerManager P(ulong id) => PlayerManager.players.GetValueOrDefault(id) is { } p && p ? p : null;
+    static void Name(ulong id, string n) => Find<PredictionManager>().DeliverInput(P(id), new PlayerManager.Input { steamUsername = n });
+    static void Kill(ulong id) { P(id).transform.position = new Vector3(0, 5, 0); Host.Run(0.1f); }
+    static void Lives(ulong id, int n)
+    {
+        var s = Find<SpawningStructuresAndPlayersState>().currentState.spawnedPlayers;
+        for (int i = 0; i < s.Count; i++) if (s[i].player.id.value == id) { var p = s[i]; p.lives = n; s[i] = p; }
+    }
+
+    // Host and `clients` clones in a match on the Mines map, past the wait and spawn states.
+    static void Match(int clients = 1)
     {
         Host.Start("Lobby");
+        for (int i = 0; i < clients; i++) Client();
+        NetworkManager.main.sceneModule.LoadSceneAsync("Mines");
+        Host.Run(3.6f);
+        for (ulong i = 2; i < 2 + (ulong)clients; i++) Name(i, "Clone " + i);
+        Host.Run(0.1f);
+    }
+
+    static string EndText()
+    {
+        var m = Find<PredictedStateMachine>();
+        for (int i = 0; i < 400 && m.currentStateNode is not MoveToSceneState; i++) Host.Frame();
+        Host.Frame();
+        return Find<EndGameState>() ? Host.Get<TMP_Text>(Find<EndGameState>(), "winnerText").text : null;
+    }
+
+    [Fact]
+    public void LobbyStartsTheHostAndASteamLobbyFallsBackToTheMenu()
+    {
+        Host.Start("Lobby");
+        Host.Run(4f);
+        var nm = NetworkManager.main;
+        Assert.True(nm.isHost);
+        Assert.Equal("Steamless Player", P(1).currentState.username);
+        Assert.True(PlayerNamesDatabase.TryGetPlayerName(nm.playerModule.localPlayerId.Value, out var name) && name == "Steamless Player");
+
+        Host.Start();
+        var holder = new GameObject("Lobby Data").AddComponent<LobbyDataHolder>();
+        holder.CurrentLobby = new Lobby { LobbyId = "42", IsOwner = true, MaxPlayers = 4 };
+        Object.DontDestroyOnLoad(holder.gameObject);
+        SceneManager.LoadSceneAsync("Lobby");
+        Host.Frame();
+        Assert.IsType<PurrNet.Steam.SteamTransport>(NetworkManager.main.transport);
         Host.Run(1f);
-        var c = Client();
-        for (int i = 0; i < 20; i++) { Host.Frame(); o.WriteLine($"{i} {c.clientState} {c.playerModule.localPlayerId} {NetworkManager.main.playerCount}"); }
-        Host.Run(3f);
-        o.WriteLine(Host.Screen());
+        Assert.Equal("Main Menu", Scene);
+        Assert.True(Ui("Messages/Offline").activeSelf);
+        Assert.Empty(PlayerManager.players.Values.Where(p => p));
+    }
+
+    [Theory]
+    [InlineData("0.9", false, "Version Mismatch")]
+    [InlineData(null, true, "Banned")]
+    [InlineData(null, false, null)]
+    public void SecondClientIsAuthenticated(string version, bool banned, string refusal)
+    {
+        Host.Start("Lobby");
+        if (banned) NetworkManager.main.GetComponent<GameAuthenticator>().bannedUserIDs.Add(2);
+        var c = Client(version, true);
+        Host.Run(1f);
+        Assert.Equal(refusal == null ? 2 : 1, NetworkManager.main.playerCount);
+        Assert.Equal(refusal == null ? "Lobby" : "Main Menu", Scene);
+        if (refusal != null) Assert.True(Ui("Messages/" + refusal).activeSelf);
+        else Assert.Equal(2ul, c.playerModule.localPlayerId.Value.id.value);
+    }
+
+    [Fact]
+    public void ReadyUpShrineTogglesAndLoadsTheNextMap()
+    {
+        Host.Start("Lobby");
+        Client();
+        Host.Run(3.5f);
+        var shrine = Find<ReadyUpShrine>();
+        var text = Host.Get<TMP_Text>(shrine, "readyPlayersText");
+        var pm = Find<PredictionManager>();
+        P(1).transform.position = new Vector3(-.6f, 21, 4.3f);
+        P(2).transform.position = new Vector3(.6f, 21, 4.3f);
+        pm.DeliverInput(P(2).CameraData, new PlayerCameraData.Input { CameraPosition = new Vector3(.6f, 21.75f, 4.3f), CameraForward = Vector3.forward });
+        Host.Run(0.2f);
+        Assert.Equal("0/2", text.text);
+        Host.Key("Interact", true, true);
+        Host.Run(0.4f);
+        Assert.Equal("1/2", text.text);
+        Assert.True(Ui("Status/Checkmark").activeSelf);
+        Assert.True(Ui("Candles/Candle 1").activeSelf);
+        Host.Key("Interact", true, true);
+        Host.Run(0.4f);
+        Assert.Equal("0/2", text.text);
+        Host.Key("Interact", true, true);
+        pm.DeliverInput(P(2).InteractManager, new PlayerInteractManager.Input { interactStart = true });
+        Host.Run(0.3f);
+        Assert.Equal("Starting...", text.text);
+        Assert.True(Ui("Candles/All").activeSelf);
+        Host.Run(1.9f);
+        Assert.Equal("Preparing game", Ui("Content/Text").GetComponent<TMP_Text>().text);
+        Host.Run(0.5f);
+        Assert.Contains(Scene, Host.mapDatabase.maps);
+        Assert.True(MapPool.hasLastMap);
+    }
+
+    [Theory]
+    [InlineData(0, "0/2")]
+    [InlineData(2, "0/3")]
+    [InlineData(4, "0/4")]
+    public void ShrineTargetIsPlayersClampedTo2To4(int clients, string shown)
+    {
+        Host.Start("Lobby");
+        for (int i = 0; i < clients; i++) Client();
+        Host.Run(0.2f);
+        Assert.Equal(shown, Host.Get<TMP_Text>(Find<ReadyUpShrine>(), "readyPlayersText").text);
+        Assert.Equal("Room Code: -", Ui("Dungeon Sign/Canvas/Code").GetComponent<TMP_Text>().text);
+    }
+
+    [Fact]
+    public void MapPoolPlaysEveryMapBeforeRepeatingAndNeverTwiceInARow()
+    {
+        Host.Start("Lobby");
+        var maps = Enumerable.Range(0, 30).Select(_ => MapPool.GetNextMap()).ToList();
+        for (int i = 0; i < 30; i += 3) Assert.Equal(Host.mapDatabase.maps.OrderBy(m => m), maps.Skip(i).Take(3).OrderBy(m => m));
+        for (int i = 1; i < 30; i++) Assert.NotEqual(maps[i - 1], maps[i]);
+    }
+
+    [Fact]
+    public void MatchRunsFromWaitToEndAndBackToTheLobby()
+    {
+        Steamworks.SteamUserStats.GetStat("WINS", out int wins);
+        Match();
+        var gm = GameManager.Instance;
+        Assert.IsType<RoundRunningState>(Find<PredictedStateMachine>().currentStateNode);
+        Assert.Equal(new[] { 3, 3 }, Find<SpawningStructuresAndPlayersState>().currentState.spawnedPlayers.Select(p => p.lives));
+        Assert.True(Ui("Lives HUD/HUD").activeSelf && Ui("HUD/Life 3").activeSelf);
+        Assert.NotEqual(0, Ores);
+        Keyboard("tab", true);
+        Assert.Equal(2, Ui("Player Overview/HUD/List").transform.childCount);
+        Keyboard("tab", false);
+
+        Kill(2);
+        Assert.Null(P(2));
+        Assert.Equal(2, Find<SpawningStructuresAndPlayersState>().currentState.spawnedPlayers[1].lives);
+        Host.Run(2.7f);
+        Assert.Null(P(2));
+        Host.Run(0.4f);
+        Assert.NotNull(P(2));
+        Lives(2, 1);
+        Kill(2);
+        Host.Run(3.1f);
+        Assert.Null(P(2));
+        Assert.Equal("Steamless Player Wins!", EndText());
+        Assert.Empty(gm.spawnedObjects);
+        Assert.Equal(0, Ores);
+        Assert.True(Steamworks.SteamUserStats.GetStat("WINS", out int now) && now == wins + 1);
+        Assert.True(Steamworks.SteamUserStats.GetAchievement("NO_DIE", out bool noDie) && noDie);
+        Assert.Equal("Back to lobby", Ui("Content/Text").GetComponent<TMP_Text>().text);
+        Host.Run(0.5f);
+        Assert.Equal("Lobby", Scene);
+    }
+
+    static void Keyboard(string key, bool down) { Host.Key(key, down); Host.Run(0.1f); }
+
+    [Theory]
+    [InlineData(true, false, "Clone 2 Wins!")]
+    [InlineData(true, true, "Nobody Wins!")]
+    public void LastPlayerStandingWins(bool hostDies, bool cloneDies, string shown)
+    {
+        Steamworks.SteamUserStats.GetStat("WINS", out int wins);
+        Match();
+        Lives(1, 1); Lives(2, 1);
+        if (hostDies) Kill(1);
+        if (cloneDies) Kill(2);
+        Assert.Equal(shown, EndText());
+        Steamworks.SteamUserStats.GetStat("WINS", out int now);
+        Assert.Equal(wins, now);
+    }
+
+    [Fact]
+    public void HostKicksAndBansFromThePlayersList()
+    {
+        Host.Start("Lobby");
+        Client();
+        var c3 = Client();
+        Host.Run(3.5f);
+        Name(2, "Clone 2"); Name(3, "Clone 3");
+        Host.Run(0.1f);
+        Host.Key("OpenPause", true, true);
+        Host.Run(0.1f);
+        Assert.True(Host.Click("Main/Settings") && Host.Click("Tabs/Players"));
+        Host.Run(0.1f);
+        var rows = Ui("Players/List").GetComponentsInChildren<PlayerVolumeSlider>();
+        Assert.Equal(new[] { "Clone 2", "Clone 3" }, rows.Select(r => r.username.text).OrderBy(n => n));
+        Assert.All(rows, r => Assert.True(r.kickButton.activeSelf && r.banButton.activeSelf));
+        var row3 = rows.First(r => r.username.text == "Clone 3");
+        row3.slider.value = .8f;
+        Assert.Equal(.8f, PlayerPrefs.GetFloat("Player Volume: Clone 3"));
+        Assert.Equal(.8f, P(3).voiceAudioSource.volume);
+
+        Assert.True(UnityEngine.EventSystems.EventSystem.Click(row3.banButton));
+        Host.Frame();
+        Assert.Null(P(3));
+        Assert.Contains(2ul, NetworkManager.main.GetComponent<GameAuthenticator>().bannedUserIDs);
+        c3.StopClient();
+        var again = Client();
+        Assert.Equal(ConnectionState.Connected, again.clientState);
+        Host.Run(0.1f);
+        Assert.Equal(ConnectionState.Disconnected, again.clientState);
+        Assert.Equal(2, NetworkManager.main.playerCount);
+
+        Host.Run(0.1f);
+        Assert.Equal("Clone 2", Assert.Single(Ui("Players/List").GetComponentsInChildren<PlayerVolumeSlider>()).username.text);
+        Assert.True(Host.Click("List/Player Volume Slider(Clone)/Kick"));
+        Host.Frame();
+        Assert.Null(P(2));
+        for (var t = System.Diagnostics.Stopwatch.StartNew(); t.ElapsedMilliseconds < 700;) Host.Frame(); // the host's own IBanishYou / PleaseLeave run here
+    }
+
+    [Fact]
+    public void DeadPlayerSpectatesOthersAndSeesTheirHud()
+    {
+        Match(2);
+        var sm = Find<SpectatingManager>();
+        Lives(1, 1);
+        Kill(1);
+        Host.Run(0.1f);
+        var first = sm.spectatingPlayer;
+        Assert.Contains(first, new ulong[] { 2, 3 });
+        Assert.Equal($"Spectating Clone {first}...", Ui("Spectating Manager/HUD/Text").GetComponent<TMP_Text>().text);
+        Assert.True(Host.Get<GameObject>(P(first).InteractManager, "HUD").activeSelf);
+        Assert.True(Host.Click("Buttons/Next"));
+        Host.Run(0.1f);
+        Assert.Equal(5 - first, sm.spectatingPlayer);
+        Assert.False(Host.Get<GameObject>(P(first).InteractManager, "HUD").activeSelf);
+        Assert.True(Host.Click("Buttons/Previous"));
+        Host.Run(0.1f);
+        Assert.Equal(first, sm.spectatingPlayer);
     }
 }
