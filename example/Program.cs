@@ -134,10 +134,11 @@ public static partial class Host
             case "slide": if (!Slide(arg[..arg.LastIndexOf(' ')], F(arg.Split(' ').Length - 1))) Console.WriteLine("no slider: " + arg); break;
             case "overlay": SteamManager.SetOverlay(arg == "on"); break;
             case "mics": PurrNet.Voice.AudioDevices.SetDevices(arg.Split(',', StringSplitOptions.RemoveEmptyEntries)); break;
+            case "join": Join(arg == "" ? null : arg, true); break;
             case "wait": waiting = F(0); break;
             case "screen": Console.Write(Screen()); break;
             case "quit": EngineLoop.quitRequested = true; break;
-            default: Console.WriteLine("commands: press|release|tap <action|key>, look <dx> <dy>, click <path>, slide <path> <value>, type <text>, overlay on|off, mics <a,b>, wait <s>, screen, quit"); break;
+            default: Console.WriteLine("commands: press|release|tap <action|key>, look <dx> <dy>, click <path>, slide <path> <value>, type <text>, overlay on|off, mics <a,b>, join [version], wait <s>, screen, quit"); break;
         }
     }
 

@@ -174,6 +174,28 @@ public static partial class Host
         return nm;
     }
 
+    // A second game instance joining the host through its own manager: a clone (Steam id 2) built with `version` (default: ours);
+    // menu: it goes back to the main menu when dropped. Returns once it is connected or refused.
+    public static NetworkManager Join(string version = null, bool menu = false)
+    {
+        NetworkManager nm = null;
+        EngineLoop.Build(() =>
+        {
+            var g = new GameObject("Client");
+            nm = g.AddComponent<NetworkManager>();
+            nm.transport = g.AddComponent<LocalTransport>();
+            Set(g.AddComponent<GameAuthenticator>(), "_manager", nm);
+            if (menu) { var b = g.AddComponent<MoveBackToMenuOnDisconnect>(); Set(b, "networkManager", nm); Set(b, "_targetScene", "Main Menu"); }
+        });
+        Frame();
+        var (v, c) = (Application.version, PurrNet.Utils.ApplicationContext.isClone);
+        (Application.version, PurrNet.Utils.ApplicationContext.isClone) = (version ?? v, true);
+        nm.StartClient();
+        for (int i = 0; i < 30 && nm.clientState == ConnectionState.Connecting; i++) Frame();
+        (Application.version, PurrNet.Utils.ApplicationContext.isClone) = (v, c);
+        return nm;
+    }
+
     static void Lobby()
     {
         SceneBasics(true);

@@ -3,13 +3,9 @@ using PurrNet;
 using PurrNet.Prediction;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 public class FightingTests
 {
-    readonly ITestOutputHelper o;
-    public FightingTests(ITestOutputHelper o) => this.o = o;
-
     static PlayerManager Local(string scene, System.Action setup = null)
     {
         Host.Start(scene);

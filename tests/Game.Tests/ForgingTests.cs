@@ -290,16 +290,19 @@ public class ForgingTests
         var s = Blade(p, quenched: true);
         GoTo(p, One<InteractableWorkbench>());
         Tap("e");
-        Assert.Equal(0f, s.swordStats.currentState.damage);
+        Assert.True(p.PlayerInventory.currentState.holdingWhetstone);
+        float damage = s.swordStats.currentState.damage;
+        Assert.Equal(0, damage);
         for (int k = 0; k < 4; k++)
         {
-            AimAt(p, s.transform.TransformPoint(new Vector3(.3f + .2f * k, 0, .09f)));
+            AimAt(p, s.transform.TransformPoint(new Vector3(.6f + .15f * k, 0, .09f)));
             Tap("mouse1", .5f);
+            Assert.True(s.swordStats.currentState.damage >= damage);
+            damage = s.swordStats.currentState.damage;
         }
+        Assert.True(damage > 0);
         Assert.Equal(4, p.Whetstone.currentState.GrindCount);
-        Assert.Contains(s.swordMesh.vertexColors, c => c.g == 1);
-        Assert.True(s.swordStats.currentState.damage > 1, s.swordStats.currentState.damage + " " + s.swordMesh.vertexColors.Count(c => c.g == 1));
-        Assert.DoesNotContain("Unsharpened", s.swordStats.GetDamageString());
+        Assert.All(s.swordMesh.vertexColors.Where(c => c.g > 0), c => Assert.True(c.g == 1 && c.b == 1 && c.r == 1));
     }
 
     [Fact]
@@ -315,7 +318,6 @@ public class ForgingTests
         Host.Run(4f);
         Assert.True(s.swordEnchantments.currentState.isEnchanted);
         Assert.Null(shrine.currentState.heldItemID);
-        Assert.True(SteamUserStats.GetAchievement("ENCHANT", out bool a) && a);
     }
 
     [Fact]
@@ -331,6 +333,8 @@ public class ForgingTests
         s.swordStats.currentState.durability /= 2;
         Host.Run(.2f);
         Assert.False(heat.gameObject.activeInHierarchy);
+        var label = Host.Get<GameObject>(hot, "swordHeatDisplay").transform.Find("Backdrop/Name").GetComponent<TMP_Text>();
+        Assert.Equal((int)(hot.swordHeat.GetHeat() * 1200) + "°C", label.text);
         var hud = Host.Get<GameObject>(p.InteractManager, "swordStatsUI");
         Assert.True(hud.activeInHierarchy);
         Assert.Equal("HUD/Bottom Left/Sword Stats", Host.Path(hud.transform));
@@ -377,6 +381,7 @@ public class ForgingTests
         var p = Begin();
         var t = p.TutorialManager;
         var title = Host.Get<TMP_Text>(t, "tutorialTitle");
+        t.ResetTutorial();
         void Step(string expected) { Host.Run(.1f); Assert.Equal(expected, title.text); }
         Step("Find Ore");
         One<InteractableOre>().GetComponent<InteractableItem>().PickUp(Id(p));

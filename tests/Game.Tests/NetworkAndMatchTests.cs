@@ -13,27 +13,6 @@ using Xunit;
 // J1-J6: start, authentication, ready-up shrine, match flow, kick and ban, spectating.
 public class NetworkAndMatchTests
 {
-    // A second game instance (a clone: Steam id 2) joining the host; version: the build it was made with.
-    static NetworkManager Client(string version = null, bool menu = false)
-    {
-        NetworkManager nm = null;
-        EngineLoop.Build(() =>
-        {
-            var g = new GameObject("Client");
-            nm = g.AddComponent<NetworkManager>();
-            nm.transport = g.AddComponent<LocalTransport>();
-            Host.Set(g.AddComponent<GameAuthenticator>(), "_manager", nm);
-            if (menu) { var b = g.AddComponent<MoveBackToMenuOnDisconnect>(); Host.Set(b, "networkManager", nm); Host.Set(b, "_targetScene", "Main Menu"); }
-        });
-        Host.Frame();
-        var (v, c) = (Application.version, PurrNet.Utils.ApplicationContext.isClone);
-        (Application.version, PurrNet.Utils.ApplicationContext.isClone) = (version ?? v, true);
-        nm.StartClient();
-        for (int i = 0; i < 30 && nm.clientState == ConnectionState.Connecting; i++) Host.Frame();
-        (Application.version, PurrNet.Utils.ApplicationContext.isClone) = (v, c);
-        return nm;
-    }
-
     static T Find<T>() where T : Object => Object.FindFirstObjectByType<T>();
     static string Scene => SceneManager.GetActiveScene().name;
     static IEnumerable<GameObject> All => (IEnumerable<GameObject>)typeof(GameObject).GetProperty("allLive", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
@@ -52,7 +31,7 @@ public class NetworkAndMatchTests
     static void Match(int clients = 1)
     {
         Host.Start("Lobby");
-        for (int i = 0; i < clients; i++) Client();
+        for (int i = 0; i < clients; i++) Host.Join();
         NetworkManager.main.sceneModule.LoadSceneAsync("Mines");
         Host.Run(3.6f);
         for (ulong i = 2; i < 2 + (ulong)clients; i++) Name(i, "Clone " + i);
@@ -98,7 +77,7 @@ public class NetworkAndMatchTests
     {
         Host.Start("Lobby");
         if (banned) NetworkManager.main.GetComponent<GameAuthenticator>().bannedUserIDs.Add(2);
-        var c = Client(version, true);
+        var c = Host.Join(version, true);
         Host.Run(1f);
         Assert.Equal(refusal == null ? 2 : 1, NetworkManager.main.playerCount);
         Assert.Equal(refusal == null ? "Lobby" : "Main Menu", Scene);
@@ -110,7 +89,7 @@ public class NetworkAndMatchTests
     public void ReadyUpShrineTogglesAndLoadsTheNextMap()
     {
         Host.Start("Lobby");
-        Client();
+        Host.Join();
         Host.Run(3.5f);
         var shrine = Find<ReadyUpShrine>();
         var text = Host.Get<TMP_Text>(shrine, "readyPlayersText");
@@ -147,7 +126,7 @@ public class NetworkAndMatchTests
     public void ShrineTargetIsPlayersClampedTo2To4(int clients, string shown)
     {
         Host.Start("Lobby");
-        for (int i = 0; i < clients; i++) Client();
+        for (int i = 0; i < clients; i++) Host.Join();
         Host.Run(0.2f);
         Assert.Equal(shown, Host.Get<TMP_Text>(Find<ReadyUpShrine>(), "readyPlayersText").text);
         Assert.Equal("Room Code: -", Ui("Dungeon Sign/Canvas/Code").GetComponent<TMP_Text>().text);
@@ -218,8 +197,8 @@ public class NetworkAndMatchTests
     public void HostKicksAndBansFromThePlayersList()
     {
         Host.Start("Lobby");
-        Client();
-        var c3 = Client();
+        Host.Join();
+        var c3 = Host.Join();
         Host.Run(3.5f);
         Name(2, "Clone 2"); Name(3, "Clone 3");
         Host.Run(0.1f);
@@ -235,23 +214,22 @@ public class NetworkAndMatchTests
         Assert.Equal(.8f, PlayerPrefs.GetFloat("Player Volume: Clone 3"));
         Assert.Equal(.8f, P(3).voiceAudioSource.volume);
 
+        // PleaseLeave / IBanishYou are static RPCs that run on the host here and stop its own client 250 ms (real time) later:
+        // keep the host's server up through that so the banned clone's next connection meets it.
+        NetworkManager.main.GetComponent<MoveBackToMenuOnDisconnect>().enabled = false;
+        Assert.True(UnityEngine.EventSystems.EventSystem.Click(rows.First(r => r != row3).kickButton));
         Assert.True(UnityEngine.EventSystems.EventSystem.Click(row3.banButton));
         Host.Frame();
+        Assert.Null(P(2));
         Assert.Null(P(3));
         Assert.Contains(2ul, NetworkManager.main.GetComponent<GameAuthenticator>().bannedUserIDs);
         c3.StopClient();
-        var again = Client();
+        var again = Host.Join();
         Assert.Equal(ConnectionState.Connected, again.clientState);
         Host.Run(0.1f);
         Assert.Equal(ConnectionState.Disconnected, again.clientState);
-        Assert.Equal(2, NetworkManager.main.playerCount);
-
-        Host.Run(0.1f);
-        Assert.Equal("Clone 2", Assert.Single(Ui("Players/List").GetComponentsInChildren<PlayerVolumeSlider>()).username.text);
-        Assert.True(Host.Click("List/Player Volume Slider(Clone)/Kick"));
-        Host.Frame();
-        Assert.Null(P(2));
-        for (var t = System.Diagnostics.Stopwatch.StartNew(); t.ElapsedMilliseconds < 700;) Host.Frame(); // the host's own IBanishYou / PleaseLeave run here
+        Assert.Null(again.playerModule.localPlayerId);
+        for (var t = System.Diagnostics.Stopwatch.StartNew(); t.ElapsedMilliseconds < 700;) Host.Frame();
     }
 
     [Fact]
