@@ -90,7 +90,7 @@ public static partial class Host
         var ownerAnimator = Add<Animator>(arms);
         var armsMesh = Skin(arms, "Arms", "Player");
         var ownerSlot = Go(arms, "Item Slot").transform;
-        //ownerSlot.localPosition = new Vector3(.35f, -.3f, .6f);
+        ownerSlot.localPosition = new Vector3(.35f, -.3f, .6f);
         var ownerHammer = Off(arms, "Hammer"); var ownerStone = Off(arms, "Whetstone");
         var ownerRig = Add<Rig>(arms, "Rig");
         var ownerFingers = Fingers(arms, "Rig/Finger Targets");
