@@ -21,9 +21,7 @@ namespace PurrNet
         public NetworkManager networkManager => _manager ? _manager : NetworkManager.main;
         public bool isSetup { get; private set; }
         public PlayerID? localPlayer => networkManager ? networkManager.playerModule.localPlayerId : null;
-        public PlayerID localPlayerForced => localPlayer ?? default;
         public bool isOwner => localPlayer is { } l && GetComponentInParent<PredictedIdentity>(true) is { } p && p.owner == l;
-        public bool isServer => networkManager && networkManager.isServer;
 
         protected virtual void OnEarlySpawn() { }
         protected virtual void OnSpawned() { }
@@ -59,7 +57,7 @@ namespace PurrNet
     public sealed class ObserversRpcAttribute : Attribute
     {
         public bool RunLocally, runLocally, requireServer;
-        public ObserversRpcAttribute(Channel channel = Channel.ReliableOrdered, bool runOffline = false, bool bufferLast = false, bool runLocally = false) => this.runLocally = runLocally;
+        public ObserversRpcAttribute(Channel channel = Channel.ReliableOrdered, bool runOffline = false, bool bufferLast = false, bool runLocally = false) { }
     }
 
     [AttributeUsage(AttributeTargets.Method)] public sealed class BroadcastExceptAttribute : Attribute { }
@@ -96,8 +94,7 @@ namespace PurrNet
 
     public static class NetworkRegister
     {
-        internal static readonly HashSet<Type> types = new();
-        public static void Hash(RuntimeTypeHandle type) => types.Add(Type.GetTypeFromHandle(type));
+        public static void Hash(RuntimeTypeHandle type) { }
     }
 
     public static class InstanceHandler

@@ -10,6 +10,7 @@ using System.Linq;
 using PurrNet.Authentication;
 using PurrNet.Logging;
 using PurrNet.Modules;
+using PurrNet.Packing;
 using PurrNet.Transports;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -222,17 +223,21 @@ namespace PurrNet
             SetClientState(ConnectionState.Disconnected);
         }
 
+        // The data travels packed, as on a network: the receiver reads its own copy out of the bits.
         internal void Deliver<T>(bool fromServer, Connection conn, T data)
         {
+            var packet = new BitPacker();
+            Packer<T>.Write(packet, data);
+            T Unpack() { T v = default; packet.positionInBits = 0; Packer<T>.Read(packet, ref v); return v; }
             if (fromServer)
             {
                 if (serverOn && conns.TryGetValue(conn, out var c))
-                    Post(c, () => { if (ReferenceEquals(c.server, this)) c.Broadcast(false).Receive(c.serverConn, data); });
+                    Post(c, () => { if (ReferenceEquals(c.server, this)) c.Broadcast(false).Receive(c.serverConn, Unpack()); });
             }
             else if (server && _clientState != ConnectionState.Disconnected)
             {
                 var (s, sc) = (server, serverConn);
-                Post(s, () => { if (s.serverOn && s.conns.ContainsKey(sc)) s.Broadcast(true).Receive(sc, data); });
+                Post(s, () => { if (s.serverOn && s.conns.ContainsKey(sc)) s.Broadcast(true).Receive(sc, Unpack()); });
             }
         }
 

@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace PurrNet.Transports
 {
-    public enum Channel { ReliableOrdered, Unreliable }
+    public enum Channel { ReliableOrdered }
     public enum ConnectionState { Connecting, Connected, Disconnected }
     public readonly record struct Connection(int connectionId);
     public abstract class GenericTransport : MonoBehaviour { }

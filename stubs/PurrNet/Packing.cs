@@ -28,20 +28,12 @@ namespace PurrNet.Packing
         public RegisterPackersAttribute(int order = 100) => this.order = order;
     }
 
-    // Bits are stored least significant first; length is the number of bits written (or given to read).
+    // Bits are stored least significant first; length is the number of bits written.
     public class BitPacker
     {
-        byte[] buf;
+        byte[] buf = new byte[32];
         public int positionInBits { get; set; }
         public int length { get; private set; }
-
-        public BitPacker(byte[] data = null)
-        {
-            buf = data ?? new byte[32];
-            length = data == null ? 0 : data.Length * 8;
-        }
-
-        public byte[] ToArray() => buf.Take((length + 7) / 8).ToArray();
 
         void Set(int pos, bool v)
         {

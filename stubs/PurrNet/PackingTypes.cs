@@ -9,7 +9,6 @@ namespace PurrNet.Packing
         public ulong value;
         public PackedULong(ulong value) => this.value = value;
         public static implicit operator ulong(PackedULong p) => p.value;
-        public static implicit operator PackedULong(ulong v) => new(v);
         public bool Equals(PackedULong other) => value == other.value;
         public override bool Equals(object obj) => obj is PackedULong p && Equals(p);
         public override int GetHashCode() => value.GetHashCode();

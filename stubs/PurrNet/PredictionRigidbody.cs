@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace PurrNet.Prediction
 {
-    public struct PhysicsContactPoint { public Vector3 point, normal; }
+    public struct PhysicsContactPoint { public Vector3 point; }
     public struct PhysicsCollision { public DisposableList<PhysicsContactPoint> contacts; }
     public delegate void OnCollisionDelegate(GameObject other, PhysicsCollision physicsEvent);
     public delegate void OnTriggerDelegate(GameObject other);
@@ -26,7 +26,7 @@ namespace PurrNet.Prediction
         void OnCollisionEnter(Collision collision)
         {
             var contacts = DisposableList<PhysicsContactPoint>.Create();
-            foreach (var c in collision.contacts) contacts.Add(new PhysicsContactPoint { point = c.point, normal = c.normal });
+            foreach (var c in collision.contacts) contacts.Add(new PhysicsContactPoint { point = c.point });
             onCollisionEnter?.Invoke(collision.gameObject, new PhysicsCollision { contacts = contacts });
             contacts.Dispose();
         }

@@ -266,7 +266,6 @@ namespace UnityEngine
     {
         readonly Queue<(SendOrPostCallback, object)> queue = new();
         public override void Post(SendOrPostCallback d, object state) { lock (queue) queue.Enqueue((d, state)); }
-        public override void Send(SendOrPostCallback d, object state) => d(state);
         public override SynchronizationContext CreateCopy() => this;
         internal void Clear() { lock (queue) queue.Clear(); }
         internal void Run()

@@ -11,14 +11,13 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class PropertyAttribute : Attribute { }
     public sealed class HeaderAttribute : PropertyAttribute { public HeaderAttribute(string header) { } }
-    public sealed class SpaceAttribute : PropertyAttribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
+    public sealed class SpaceAttribute : PropertyAttribute { }
     public sealed class RangeAttribute : PropertyAttribute { public RangeAttribute(float min, float max) { } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public sealed class RequireComponent : Attribute
     {
         internal readonly Type[] types;
         public RequireComponent(Type type) => types = new[] { type };
-        public RequireComponent(Type type, Type type2) => types = new[] { type, type2 };
     }
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class CreateAssetMenuAttribute : Attribute
@@ -33,9 +32,7 @@ namespace UnityEngine
         static void Write(string kind, object msg, Object ctx) =>
             Console.Error.WriteLine($"[{kind}] {msg}{(ctx is null ? "" : $" ({ctx.name})")}");
         public static void Log(object message) => Write("Log", message, null);
-        public static void Log(object message, Object context) => Write("Log", message, context);
         public static void LogWarning(object message) => Write("Warning", message, null);
-        public static void LogWarning(object message, Object context) => Write("Warning", message, context);
         public static void LogError(object message) => Write("Error", message, null);
         public static void LogError(object message, Object context) => Write("Error", message, context);
         public static void LogException(Exception exception) => Write("Exception", exception, null);
@@ -48,7 +45,7 @@ namespace UnityEngine
         public static void DrawWireSphere(Vector3 center, float radius) { }
     }
 
-    public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorLockMode { None, Locked }
     public static class Cursor
     {
         public static CursorLockMode lockState { get; set; }
@@ -120,13 +117,7 @@ namespace UnityEngine.Scripting
     [AttributeUsage(AttributeTargets.All)] public sealed class PreserveAttribute : Attribute { }
 }
 
-namespace UnityEngine.Serialization
-{
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public sealed class FormerlySerializedAsAttribute : Attribute { public FormerlySerializedAsAttribute(string oldName) { } }
-}
-
-namespace UnityEngine.Animations { static class Namespace { } }
+namespace UnityEngine.Serialization { static class Namespace { } }
 namespace Unity.Mathematics { static class Namespace { } }
 
 namespace UnityEngine.Events
@@ -134,37 +125,24 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-    public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
     [Serializable]
     public abstract class UnityEventBase
     {
         [NonSerialized] internal List<Delegate> calls = new();
         internal void Add(Delegate d) => calls.Add(d);
-        internal void Remove(Delegate d) => calls.Remove(d);
-        public void RemoveAllListeners() => calls.Clear();
         internal Delegate[] Calls() => calls.ToArray();
     }
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => Add(call);
-        public void RemoveListener(UnityAction call) => Remove(call);
         public void Invoke() { foreach (UnityAction c in Calls()) c(); }
     }
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> c in Calls()) c(arg0); }
-    }
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1> call) => Add(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
-        public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> c in Calls()) c(arg0, arg1); }
     }
 }

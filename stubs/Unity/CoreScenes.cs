@@ -9,7 +9,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; private set; }
-        public float progress => isDone ? 1 : 0;
         internal void Finish() => isDone = true;
         internal static AsyncOperation Done() { var o = new AsyncOperation(); o.Finish(); return o; }
     }
@@ -17,7 +16,7 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene : IEquatable<Scene>
     {
@@ -26,8 +25,6 @@ namespace UnityEngine.SceneManagement
         public bool Equals(Scene o) => handle == o.handle;
         public override bool Equals(object o) => o is Scene s && Equals(s);
         public override int GetHashCode() => handle;
-        public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
-        public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;
     }
 
     // The host registers builders; a load requested now happens at the start of the next EngineLoop.Frame.
@@ -62,14 +59,11 @@ namespace UnityEngine.SceneManagement
                 var (name, mode, op) = q;
                 var scene = new Scene { name = name, handle = ++handles };
                 var old = active;
-                if (mode == LoadSceneMode.Single)
-                {
-                    foreach (var g in GameObject.allLive.Where(g => g.transform.parent is null && !g.dontDestroy)) EngineLoop.DestroyNow(g);
-                    active = scene;
-                }
+                foreach (var g in GameObject.allLive.Where(g => g.transform.parent is null && !g.dontDestroy)) EngineLoop.DestroyNow(g);
+                active = scene;
                 EngineLoop.Build(builders[name]);
                 op.Finish();
-                if (mode == LoadSceneMode.Single) activeSceneChanged?.Invoke(old, scene);
+                activeSceneChanged?.Invoke(old, scene);
                 sceneLoaded?.Invoke(scene, mode);
             }
         }

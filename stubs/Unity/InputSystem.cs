@@ -32,11 +32,7 @@ namespace UnityEngine.InputSystem
 
     public class InputAction
     {
-        public struct CallbackContext
-        {
-            public InputAction action { get; internal set; }
-            public TValue ReadValue<TValue>() where TValue : struct => action.ReadValue<TValue>();
-        }
+        public struct CallbackContext { }
 
         readonly ButtonControl state = new();
         public string name { get; }
@@ -47,7 +43,7 @@ namespace UnityEngine.InputSystem
         public void Enable() => enabled = true;
         public void Disable()
         {
-            if (enabled && state.value != 0) canceled?.Invoke(new CallbackContext { action = this });
+            if (enabled && state.value != 0) canceled?.Invoke(default);
             enabled = false;
         }
         public bool IsPressed() => enabled && state.isPressed;
@@ -62,7 +58,7 @@ namespace UnityEngine.InputSystem
             float old = state.value;
             state.Set(value);
             if (!enabled || old == value) return;
-            var c = new CallbackContext { action = this };
+            var c = new CallbackContext();
             if (old == 0) started?.Invoke(c);
             if (value != 0) performed?.Invoke(c); else canceled?.Invoke(c);
         }

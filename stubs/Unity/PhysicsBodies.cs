@@ -8,7 +8,7 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
-    public enum RigidbodyInterpolation { None, Interpolate }
+    public enum RigidbodyInterpolation { None }
 
     public class Rigidbody : Component
     {
@@ -33,14 +33,13 @@ namespace UnityEngine
 
     public struct ContactPoint
     {
-        public Vector3 point, normal;
+        public Vector3 point;
     }
 
     public class Collision
     {
         public GameObject gameObject;
         public Transform transform;
-        public Collider collider;
         public ContactPoint[] contacts;
     }
 
@@ -185,7 +184,7 @@ namespace UnityEngine
         static Collision Hit(Col other, Vector3 p, Vector3 n)
         {
             var g = other.rb != null ? other.rb.gameObject : other.c.gameObject;
-            return new Collision { gameObject = g, transform = g.transform, collider = other.c, contacts = new[] { new ContactPoint { point = p, normal = n } } };
+            return new Collision { gameObject = g, transform = g.transform, contacts = new[] { new ContactPoint { point = p } } };
         }
 
         static void Send(Col self, string method, object arg)

@@ -1,6 +1,6 @@
 // Stand-in for Unity's rendering types: materials, renderers, meshes with real data, cameras and effects keep state and draw nothing.
 // Host entry points: new Material(name), new Mesh(), new Sprite(); Camera.main is settable (else the first enabled Camera);
-//   ParticleSystem.isPlaying, VisualEffect.isPlaying / GetFloat, Material.GetInt, MaterialPropertyBlock.GetColor.
+//   ParticleSystem.isPlaying, VisualEffect.isPlaying.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,19 +8,17 @@ using UnityEngine.Rendering;
 
 namespace UnityEngine.Rendering
 {
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+    public enum ShadowCastingMode { Off, On }
 }
 
 namespace UnityEngine.VFX
 {
     public class VisualEffect : Behaviour
     {
-        readonly Dictionary<string, float> floats = new();
         public bool isPlaying { get; private set; }
         public void Play() => isPlaying = true;
         public void Stop() => isPlaying = false;
-        public void SetFloat(string name, float f) => floats[name] = f;
-        public float GetFloat(string name) => floats.GetValueOrDefault(name);
+        public void SetFloat(string name, float f) { }
     }
 }
 
@@ -38,7 +36,6 @@ namespace UnityEngine
         public Material(string name) => this.name = name;
         public Material(Material source) : this(source.name) { foreach (var p in source.props) props[p.Key] = p.Value; }
         public void SetInt(int nameID, int value) => props[nameID] = value;
-        public int GetInt(int nameID) => props.TryGetValue(nameID, out var v) ? (int)v : 0;
     }
 
     public sealed class MaterialPropertyBlock
@@ -46,7 +43,6 @@ namespace UnityEngine
         internal readonly Dictionary<int, object> props = new();
         public void SetInt(int nameID, int value) => props[nameID] = value;
         public void SetColor(string name, Color value) => props[Shader.PropertyToID(name)] = value;
-        public Color GetColor(string name) => props.TryGetValue(Shader.PropertyToID(name), out var v) ? (Color)v : default;
         internal static void CopyTo(Dictionary<int, object> from, Dictionary<int, object> to) { to.Clear(); foreach (var p in from) to[p.Key] = p.Value; }
     }
 
@@ -146,7 +142,6 @@ namespace UnityEngine
     {
         public bool isPlaying { get; private set; }
         public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
     }
 
     public sealed class Camera : Behaviour

@@ -33,7 +33,6 @@ namespace TMPro
         public class OptionData
         {
             public string text { get; set; }
-            public OptionData() { }
             public OptionData(string text) => this.text = text;
         }
         public class DropdownEvent : UnityEvent<int> { }
