@@ -20,7 +20,7 @@ namespace UnityEngine
         static readonly List<Coroutine> coroutines = new();
         static readonly List<(Object o, double at)> destroys = new();
         static readonly Dictionary<(Type, string, Type), (MethodInfo m, int n)> methods = new();
-        internal static readonly LoopContext context = new();
+        internal static LoopContext context = new();
         internal static int mainThread = -1;
 
         internal static void Install()
@@ -80,12 +80,14 @@ namespace UnityEngine
             }
         }
 
+        // A fresh start: continuations still pending from before go to the old context, which never runs again.
         public static void Reset()
         {
+            context = new();
             Install();
             foreach (var g in GameObject.allObjects.Where(g => g.transform._parent is null).ToArray()) DestroyNow(g);
             foreach (var g in GameObject.allObjects.ToArray()) GameObject.Forget(g);
-            behaviours.Clear(); pending.Clear(); coroutines.Clear(); destroys.Clear(); context.Clear();
+            behaviours.Clear(); pending.Clear(); coroutines.Clear(); destroys.Clear();
             defer = 0;
             quitRequested = false;
             Time.Reset();
@@ -267,7 +269,6 @@ namespace UnityEngine
         readonly Queue<(SendOrPostCallback, object)> queue = new();
         public override void Post(SendOrPostCallback d, object state) { lock (queue) queue.Enqueue((d, state)); }
         public override SynchronizationContext CreateCopy() => this;
-        internal void Clear() { lock (queue) queue.Clear(); }
         internal void Run()
         {
             int n;

@@ -29,7 +29,8 @@ public class FightingTests
         return g.GetComponent<PlayerManager>();
     }
 
-    // A finished weapon put into p's hand.
+    // A finished weapon put into p's hand. Its damage is set, not made from the mesh: the first hit's dulling recomputes it
+    // from the unsharpened mesh (SwordStats.UpdateMeshStats -> 0), so only the first hit deals it.
     static InteractableSword Sword(PlayerManager p, float damage = 20, float durability = 10)
     {
         var pm = p.predictionManager;
@@ -222,5 +223,134 @@ public class FightingTests
         Host.Run(.2f);
         Assert.False(slime);
         Assert.Equal(balls + 1, Balls());
+    }
+
+    static T Make<T>(string prefab, Vector3 at)
+    {
+        var pm = Object.FindFirstObjectByType<PredictionManager>();
+        return pm.hierarchy.GetGameObject(pm.hierarchy.Create(Host.Prefab(prefab), at, Quaternion.identity)).GetComponent<T>();
+    }
+
+    static PlayerManager Arena(string scene = "Lobby")
+    {
+        var p = Local(scene);
+        p.transform.position = new Vector3(-15, 21, -15);
+        Host.Run(.2f);
+        return p;
+    }
+
+    // Player 2's forward walk for a second, through its own input.
+    static float Stroll(PlayerManager q)
+    {
+        var a = q.transform.position;
+        q.InputManager.vertical = 1; Host.Run(1f); q.InputManager.vertical = 0; Host.Run(.3f);
+        return Vector3.Distance(a, q.transform.position);
+    }
+
+    static void Throw() { Host.Key("q", true); Host.Run(.3f); Host.Key("q", false); Host.Run(.6f); }
+
+    // q strikes p with an enchanted weapon: burn / poison take health over time, frost slows walking, knockback pushes farther.
+    [Theory]
+    [InlineData(SwordEnchantments.EnchantmentType.Flames, 3, false, false)]
+    [InlineData(SwordEnchantments.EnchantmentType.Poison, 2, false, false)]
+    [InlineData(SwordEnchantments.EnchantmentType.Frost, 0, true, false)]
+    [InlineData(SwordEnchantments.EnchantmentType.Knockback, 0, false, true)]
+    public void EnchantmentEffectsOnTheHitPlayer(SwordEnchantments.EnchantmentType type, float dps, bool slowed, bool farther)
+    {
+        var p = Arena();
+        var q = Other(p);
+        Sword(q).swordEnchantments.currentState = new SwordEnchantments.State { isEnchanted = true, enchantmentType = type };
+        var a = p.transform.position;
+        q.InputManager.leftClickStart = true; Host.Frame(); Host.Frame(); q.InputManager.leftClickStart = false;
+        Host.Run(.4f);
+        Assert.Equal(farther, Vector3.Distance(a, p.transform.position) > .25f);
+        float hp = Hp(p);
+        Assert.InRange(hp, 78, 80);
+        Host.Run(1f);
+        Assert.Equal(dps, hp - Hp(p), 1);
+        q.transform.position += Vector3.right * 10;
+        Assert.Equal(slowed, Walk(p) < 5);
+    }
+
+    [Fact]
+    public void BrokenWeaponShattersAndSpeedsUpItsHolder()
+    {
+        var p = Arena();
+        float walk = Walk(p);
+        var q = Other(p);
+        var s = Sword(p, 20, .5f);
+        Host.Key("mouse1", true, true); Host.Run(.4f);
+        Assert.Equal(80, Hp(q), 0);
+        Assert.False(s);
+        Assert.Null(p.InteractManager.currentState.heldItem);
+        q.transform.position += Vector3.right * 10;
+        Assert.InRange(Walk(p) / walk, 1.3f, 1.4f);
+    }
+
+    [Fact]
+    public void ThrownWeaponDamagesOnImpact()
+    {
+        var p = Arena();
+        var q = Other(p, 3);
+        var s = Sword(p);
+        Throw();
+        Assert.Null(s.owner);
+        Assert.Equal(80, Hp(q), 0);
+        Assert.Equal(9.5f, s.swordStats.currentState.durability);
+    }
+
+    [Fact]
+    public void HammerBlowKnocksThePlayerInFrontBack()
+    {
+        var p = Arena();
+        var q = Other(p);
+        Host.Key("1", true, true); Host.Run(.3f);
+        Host.Key("mouse1", true); Host.Run(1f); Host.Key("mouse1", false); Host.Run(.4f);
+        var v = q.RigidbodyMovement.playerRigidbody.linearVelocity;
+        Assert.Equal(12, Vector3.Dot(v, p.transform.forward), 0);
+        Assert.Equal(100, Hp(q));
+    }
+
+    // A thrown slime ball slows the player it hits; one falling onto a dummy or a slime marks it.
+    [Fact]
+    public void SlimeBallSlowsPlayersAndSlimesDummiesAndEnemies()
+    {
+        var p = Local("Training Area");
+        var q = Other(p, 3, true);
+        var at = q.transform.position;
+        float walk = Stroll(q);
+        q.transform.position = at;
+        var ball = Make<InteractableItem>("Slime Ball", p.transform.position + Vector3.up * 3);
+        ball.PickUp(p.owner.Value.id.value);
+        Host.Run(.3f);
+        Throw();
+        Assert.False(ball);
+        Assert.True(Stroll(q) < walk / 2);
+        var dummy = Object.FindFirstObjectByType<TrainingDummy>();
+        var slime = Object.FindFirstObjectByType<EnemyHealth>();
+        Make<Transform>("Slime Ball", dummy.transform.position + Vector3.up * 3.5f);
+        Make<Transform>("Slime Ball", slime.transform.position + Vector3.up * 2.5f);
+        Host.Run(1f);
+        Assert.True(dummy.transform.Find("Effects/slime").gameObject.activeSelf);
+        Assert.True(slime.slimeTimer.isTimerRunning);
+    }
+
+    [Fact]
+    public void DummyShowsSwordEffectsAndBouncyMushroomLaunches()
+    {
+        var p = Local("Training Area");
+        var dummy = Object.FindFirstObjectByType<TrainingDummy>();
+        p.transform.position = dummy.transform.position + new Vector3(0, 1, -1.5f);
+        Host.Run(.2f);
+        Sword(p).swordEnchantments.currentState = new SwordEnchantments.State { isEnchanted = true, enchantmentType = SwordEnchantments.EnchantmentType.Frost };
+        Host.Key("mouse1", true, true); Host.Run(.4f);
+        Assert.True(dummy.transform.Find("Effects/freeze").gameObject.activeSelf);
+        Assert.False(dummy.transform.Find("Effects/flame").gameObject.activeSelf);
+
+        var b = Object.FindFirstObjectByType<BouncyObject>().transform.position;
+        float Peak(Transform t) { float h = 0; for (int i = 0; i < 90; i++) { Host.Frame(); h = Mathf.Max(h, t.position.y - b.y); } return h; }
+        Assert.True(Peak(Make<Transform>("Iron Ore", b + Vector3.up * 2)) > 10);
+        p.transform.position = b + Vector3.up * 2.5f;
+        Assert.True(Peak(p.transform) > 4);
     }
 }

@@ -229,7 +229,6 @@ public class NetworkAndMatchTests
         Host.Run(0.1f);
         Assert.Equal(ConnectionState.Disconnected, again.clientState);
         Assert.Null(again.playerModule.localPlayerId);
-        for (var t = System.Diagnostics.Stopwatch.StartNew(); t.ElapsedMilliseconds < 700;) Host.Frame();
     }
 
     [Fact]
