@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using TMPro;
 using UnityEngine;
@@ -67,9 +66,7 @@ public static partial class Host
         released.Add(Action("Yaw")); released.Add(Action("Pitch"));
     }
 
-    public static IEnumerable<GameObject> Live() =>
-        ((IEnumerable<GameObject>)typeof(GameObject).GetProperty("allLive", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))
-        .Where(g => g.activeInHierarchy);
+    public static IEnumerable<GameObject> Live() => GameObject.allLive.Where(g => g.activeInHierarchy);
 
     public static string Path(Transform t) => t.parent ? Path(t.parent) + "/" + t.name : t.name;
 

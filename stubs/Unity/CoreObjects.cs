@@ -44,7 +44,7 @@ namespace UnityEngine
     public sealed partial class GameObject : Object
     {
         static readonly List<GameObject> all = new();
-        internal static IEnumerable<GameObject> allLive => all.Where(g => !g.destroyed && !g.isAsset).ToArray();
+        public static IEnumerable<GameObject> allLive => all.Where(g => !g.destroyed && !g.isAsset).ToArray();
         internal static IEnumerable<GameObject> allObjects => all;
         internal readonly List<Component> components = new();
         internal bool asset, dontDestroy, _active = true;

@@ -8,9 +8,7 @@ using Xunit;
 // Items and forging (jobs J7-J15) in the Training Area: the player walks up to the stations, looks and presses keys.
 public class ForgingTests
 {
-    static T[] Live<T>() where T : Component =>
-        ((System.Collections.Generic.IEnumerable<GameObject>)typeof(GameObject).GetProperty("allLive", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null))
-        .Select(g => g.GetComponent<T>()).Where(c => c).ToArray();
+    static T[] Live<T>() where T : Component => GameObject.allLive.Select(g => g.GetComponent<T>()).Where(c => c).ToArray();
 
     static T One<T>() where T : Component => Live<T>().First();
     static PlayerManager P => PlayerManager.players.Values.FirstOrDefault(x => x);

@@ -15,7 +15,7 @@ public class NetworkAndMatchTests
 {
     static T Find<T>() where T : Object => Object.FindFirstObjectByType<T>();
     static string Scene => SceneManager.GetActiveScene().name;
-    static IEnumerable<GameObject> All => (IEnumerable<GameObject>)typeof(GameObject).GetProperty("allLive", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+    static IEnumerable<GameObject> All => GameObject.allLive;
     static GameObject Ui(string path) => All.First(g => Host.Path(g.transform).EndsWith(path));
     static int Ores => All.Count(g => g.GetComponent<InteractableOre>());
     static PlayerManager P(ulong id) => PlayerManager.players.GetValueOrDefault(id) is { } p && p ? p : null;
