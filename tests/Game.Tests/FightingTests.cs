@@ -231,9 +231,9 @@ public class FightingTests
         return pm.hierarchy.GetGameObject(pm.hierarchy.Create(Host.Prefab(prefab), at, Quaternion.identity)).GetComponent<T>();
     }
 
-    static PlayerManager Arena(string scene = "Lobby")
+    static PlayerManager Arena()
     {
-        var p = Local(scene);
+        var p = Local("Lobby");
         p.transform.position = new Vector3(-15, 21, -15);
         Host.Run(.2f);
         return p;
