@@ -2,10 +2,9 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.InputSystem;
 
-// Project settings and data assets: layers, input actions, sounds, version.
+// Project settings and data assets: layers, input actions, sounds (the version is the stand-in's GAME_VERSION setting).
 public static partial class Host
 {
-    public const string Version = "1.0.0";
     public static InputActionAsset input;
     public static Sound[] sounds;
 
@@ -39,7 +38,6 @@ public static partial class Host
 
     static void BuildData()
     {
-        Application.version = Version;
         for (int i = 0; i < layers.Length; i++) LayerMask.SetLayerName(i, layers[i]);
         LayerMask.SetLayerName(EnemyLayer, "Enemy");
         Physics.IgnoreLayerCollision(9, 7); Physics.IgnoreLayerCollision(9, 9); Physics.IgnoreLayerCollision(3, 7);
