@@ -27,9 +27,8 @@ namespace Unity.Cinemachine
         void LateUpdate()
         {
             CinemachineCamera best = null;
-            foreach (var g in GameObject.allLive)
-                foreach (var c in g.GetComponents<CinemachineCamera>())
-                    if (c.isActiveAndEnabled && (best == null || c.Priority > best.Priority)) best = c;
+            foreach (var c in FindAll<CinemachineCamera>())
+                if (c.isActiveAndEnabled && (best == null || c.Priority > best.Priority)) best = c;
             if (best != null) transform.SetPositionAndRotation(best.transform.position, best.transform.rotation);
         }
     }

@@ -150,7 +150,7 @@ namespace UnityEngine
         public static Camera main
         {
             get => chosen != null && chosen.isActiveAndEnabled ? chosen
-                : GameObject.allLive.SelectMany(g => g.GetComponents<Camera>()).FirstOrDefault(c => c.isActiveAndEnabled);
+                : FindAll<Camera>().FirstOrDefault(c => c.isActiveAndEnabled);
             set => chosen = value;
         }
     }

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using PurrNet;
 using PurrNet.Prediction;
-using PurrNet.Transports;
 using PurrNet.Voice;
 using PurrNet.Voice.LipSync;
 using TMPro;
@@ -40,23 +39,12 @@ public class MenuAndSocialTests : IDisposable
         EngineLoop.quitRequested = false;
     }
 
-    static NetworkManager Client()
-    {
-        var g = new GameObject("Client");
-        var nm = g.AddComponent<NetworkManager>();
-        nm.transport = g.AddComponent<LocalTransport>();
-        Host.Set(g.AddComponent<GameAuthenticator>(), "_manager", nm);
-        Host.Frame();
-        nm.StartClient();
-        return nm;
-    }
-
     // The Lobby with its players spawned (and a second, client player); returns the local player.
     static PlayerManager Lobby(bool client = false)
     {
         Host.Start("Lobby");
         Host.Run(.5f);
-        if (client) Client();
+        if (client) Host.Join();
         Host.Run(4.5f);
         return PlayerManager.players.Values.First(p => p && p.isOwner);
     }
