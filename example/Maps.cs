@@ -34,7 +34,7 @@ public static partial class Host
         if (training)
         {
             dbg.DontWaitForPlayers = dbg.DontEndGame = true;
-            var nm = Network();
+            var nm = Network(false);
             var starter = new GameObject("Network Starter").AddComponent<NetworkStarter>();
             Set(starter, "_networkManager", nm); Set(starter, "_steamTransport", nm.GetComponent<PurrNet.Steam.SteamTransport>());
         }

@@ -23,6 +23,7 @@ public static partial class Host
     {
         EngineLoop.Reset();
         prefabs.Clear();
+        clients.Clear();
         EngineLoop.Build(() => { BuildData(); BuildG2(); BuildPlayer(); Managers(); });
         RegisterScenes();
         SceneManager.LoadSceneAsync(scene);
@@ -88,11 +89,13 @@ public static partial class Host
         return true;
     }
 
-    // Types into the chat: opens it if closed, fills the field, sends with Enter.
+    // Types into the chat: opens it if closed, fills the focused field (a joined instance's own HUD is not on the host's screen),
+    // sends with Enter.
     public static void Type(string text)
     {
-        var f = Live().Select(g => g.GetComponent<TMP_InputField>()).FirstOrDefault(f => f);
-        if (!f) { Key("ToggleTyping", true, true); Frame(); f = Live().Select(g => g.GetComponent<TMP_InputField>()).FirstOrDefault(f => f); }
+        TMP_InputField Field() => GameObject.allLive.Select(g => g.GetComponent<TMP_InputField>()).FirstOrDefault(f => f && f.isFocused && f.gameObject.activeSelf);
+        var f = Field();
+        if (!f) { Key("ToggleTyping", true, true); Frame(); f = Field(); }
         if (!f) return;
         f.text = text;
         Key("ToggleTyping", true, true);
@@ -114,7 +117,7 @@ public static partial class Host
     }
 
     static float waiting;
-    static void Command(string line)
+    public static void Command(string line)
     {
         var p = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
         if (p.Length == 0 || p[0].StartsWith('#')) return;
@@ -131,12 +134,24 @@ public static partial class Host
             case "slide": if (!Slide(arg[..arg.LastIndexOf(' ')], F(arg.Split(' ').Length - 1))) Console.WriteLine("no slider: " + arg); break;
             case "overlay": SteamManager.SetOverlay(arg == "on"); break;
             case "mics": PurrNet.Voice.AudioDevices.SetDevices(arg.Split(',', StringSplitOptions.RemoveEmptyEntries)); break;
-            case "join": Join(arg == "" ? null : arg, true); break;
+            case "join": var c = Join(arg == "" ? null : arg, true); Console.WriteLine(c.playerModule.localPlayerId.HasValue ? $"joined as {clients.Count + 1}" : "not joined"); break;
+            case "as": As(arg); break;
             case "wait": waiting = F(0); break;
             case "screen": Console.Write(Screen()); break;
             case "quit": EngineLoop.quitRequested = true; break;
-            default: Console.WriteLine("commands: press|release|tap <action|key>, look <dx> <dy>, click <path>, slide <path> <value>, type <text>, overlay on|off, mics <a,b>, join [version], wait <s>, screen, quit"); break;
+            default: Console.WriteLine("commands: press|release|tap <action|key>, look <dx> <dy>, click <path>, slide <path> <value>, type <text>, overlay on|off, mics <a,b>, join [version], as <n> <keyboard command>, wait <s>, screen, quit"); break;
         }
+    }
+
+    // `as <n> <command>`: a keyboard command (press, release, tap, look, type) on joined instance n's own keyboard.
+    static void As(string arg)
+    {
+        var p = arg.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+        var nm = p.Length == 3 && int.TryParse(p[0], out int n) && n >= 2 && n - 2 < clients.Count ? clients[n - 2] : null;
+        if (!nm) { Console.WriteLine("no joined instance: " + arg); return; }
+        if (p[1] is not ("press" or "release" or "tap" or "look" or "type")) { Console.WriteLine("as <n> press|release|tap|look|type ..."); return; }
+        EngineLoop.instance = nm;
+        try { Command(p[1] + " " + p[2]); } finally { EngineLoop.instance = null; }
     }
 
     public static void Main(string[] args)

@@ -160,13 +160,13 @@ public static partial class Host
         return g;
     }
 
-    // Where the local network session lives: kept across scenes, made once.
-    public static NetworkManager Network()
+    // Where the network session lives: kept across scenes, made once; a lobby others join runs on UDP, the Training Area alone.
+    public static NetworkManager Network(bool online)
     {
         if (NetworkManager.main) return NetworkManager.main;
         var g = new GameObject("Network Manager");
         var nm = g.AddComponent<NetworkManager>();
-        nm.transport = g.AddComponent<LocalTransport>();
+        nm.transport = online ? g.AddComponent<UDPTransport>() : g.AddComponent<LocalTransport>();
         g.AddComponent<SteamTransport>();
         Set(g.AddComponent<GameAuthenticator>(), "_manager", nm);
         var back = g.AddComponent<MoveBackToMenuOnDisconnect>();
@@ -174,8 +174,11 @@ public static partial class Host
         return nm;
     }
 
-    // A second game instance joining the host through its own manager: a clone (Steam id 2) built with `version` (default: ours);
-    // menu: it goes back to the main menu when dropped. Returns once it is connected or refused.
+    // The joined game instances, in order: `as n` is clients[n - 2].
+    public static readonly List<NetworkManager> clients = new();
+
+    // Another game instance joining the host through its own manager: a clone (Steam id 2) built with `version` (default: ours),
+    // with its own keyboard; menu: it goes back to the main menu when dropped. Returns once it is a player or refused.
     public static NetworkManager Join(string version = null, bool menu = false)
     {
         NetworkManager nm = null;
@@ -183,23 +186,25 @@ public static partial class Host
         {
             var g = new GameObject("Client");
             nm = g.AddComponent<NetworkManager>();
-            nm.transport = g.AddComponent<LocalTransport>();
+            nm.transport = g.AddComponent<UDPTransport>();
             Set(g.AddComponent<GameAuthenticator>(), "_manager", nm);
             if (menu) { var b = g.AddComponent<MoveBackToMenuOnDisconnect>(); Set(b, "networkManager", nm); Set(b, "_targetScene", "Main Menu"); }
         });
         Frame();
-        var (v, c) = (Application.version, PurrNet.Utils.ApplicationContext.isClone);
-        (Application.version, PurrNet.Utils.ApplicationContext.isClone) = (version ?? v, true);
+        var v = Application.version;
+        Application.version = version ?? v;
         nm.StartClient();
         for (int i = 0; i < 30 && nm.clientState == ConnectionState.Connecting; i++) Frame();
-        (Application.version, PurrNet.Utils.ApplicationContext.isClone) = (v, c);
+        Application.version = v;
+        for (int i = 0; i < 30 && nm.isClient && !nm.playerModule.localPlayerId.HasValue; i++) Frame();
+        if (nm.playerModule.localPlayerId.HasValue) clients.Add(nm);
         return nm;
     }
 
     static void Lobby()
     {
         SceneBasics(true);
-        var nm = Network();
+        var nm = Network(true);
         var starter = new GameObject("Network Starter").AddComponent<NetworkStarter>();
         Set(starter, "_networkManager", nm); Set(starter, "_steamTransport", nm.GetComponent<SteamTransport>());
         new GameObject("Prediction Manager").AddComponent<PredictionManager>();

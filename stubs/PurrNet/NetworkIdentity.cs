@@ -1,7 +1,10 @@
-// Stand-in for PurrNet's identities and helpers: spawn callbacks, ownership, RPC attributes (an RPC is a plain call, run on the host),
-// SyncVar, SyncDictionary, InstanceHandler, UnityProxy, the clone context (PURRNET_CLONE=1, default off; settable by the host).
+// Stand-in for PurrNet's identities and helpers: spawn callbacks, ownership, RPCs (routed to the instance they run on, see Rpcs),
+// SyncVar, SyncDictionary, InstanceHandler, UnityProxy, the clone context (PURRNET_CLONE=1, or a joined instance; default off).
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using HarmonyLib;
 using PurrNet.Prediction;
 using PurrNet.Transports;
 using UnityEngine;
@@ -16,9 +19,10 @@ namespace PurrNet
         internal static readonly List<NetworkIdentity> all = new();
         NetworkManager _manager;
         bool onServer, onClient;
+        readonly HashSet<NetworkManager> joined = new();
         public NetworkIdentity() => all.Add(this);
 
-        public NetworkManager networkManager => _manager ? _manager : NetworkManager.main;
+        public NetworkManager networkManager => NetworkManager.acting ?? (_manager ? _manager : NetworkManager.main);
         public bool isSetup { get; private set; }
         public PlayerID? localPlayer => networkManager ? networkManager.playerModule.localPlayerId : null;
         public bool isOwner => localPlayer is { } l && GetComponentInParent<PredictedIdentity>(true) is { } p && p.owner == l;
@@ -39,6 +43,12 @@ namespace PurrNet
             if (!isSetup) { isSetup = true; Run(OnEarlySpawn); Run(OnSpawned); }
             if (sv) Run(() => OnSpawned(true));
             if (cl) Run(() => OnSpawned(false));
+        }
+
+        // A joined instance spawns its own copy of this object (here the same one): its OnEarlySpawn runs as that instance.
+        internal void SpawnOn(NetworkManager m)
+        {
+            if (isSetup && joined.Add(m)) NetworkManager.As(m, () => Run(OnEarlySpawn));
         }
 
         void Run(Action a) { try { a(); } catch (Exception e) { Debug.LogException(e, this); } }
@@ -66,11 +76,50 @@ namespace PurrNet
 
     public struct RPCPacket { }
 
-    // An RPC runs as a local call on the host: its info names main and main's own player.
+    // Filled in by Rpcs: the manager of the instance the RPC runs on, and the player of the instance that called it.
     public struct RPCInfo
     {
-        public NetworkManager manager => NetworkManager.main;
-        public PlayerID sender => manager ? manager.playerModule.localPlayerId ?? default : default;
+        readonly NetworkManager _manager;
+        readonly PlayerID? _sender;
+        internal RPCInfo(NetworkManager manager, PlayerID? sender) { _manager = manager; _sender = sender; }
+        public NetworkManager manager => _manager ? _manager : NetworkManager.main;
+        public PlayerID sender => _sender ?? (manager ? manager.playerModule.localPlayerId ?? default : default);
+    }
+
+    // The game's RPC methods are plain calls: a Harmony prefix, set up when the first NetworkManager awakes, sends each call to the
+    // instance it runs on. One aimed at a player (static, first parameter PlayerID target) runs on that player's instance only; any
+    // other on the host's (the server, and the one screen all observers share). Called from another instance, it is delivered there
+    // on a later frame.
+    static class Rpcs
+    {
+        static bool patched, passing;
+
+        internal static void Patch()
+        {
+            if (patched) return;
+            patched = true;
+            var harmony = new Harmony("PurrNet.Rpcs");
+            var prefix = new HarmonyMethod(typeof(Rpcs).GetMethod(nameof(Route), BindingFlags.NonPublic | BindingFlags.Static));
+            const BindingFlags any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance | BindingFlags.DeclaredOnly;
+            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetReferencedAssemblies().Any(r => r.Name == "Stubs")))
+                foreach (var m in asm.GetTypes().SelectMany(t => t.GetMethods(any)))
+                    if (m.IsDefined(typeof(ServerRpcAttribute)) || m.IsDefined(typeof(ObserversRpcAttribute))) harmony.Patch(m, prefix);
+        }
+
+        static bool Route(MethodBase __originalMethod, object __instance, object[] __args)
+        {
+            if (passing) { passing = false; return true; }
+            var ps = __originalMethod.GetParameters();
+            var from = NetworkManager.main;
+            bool aimed = __originalMethod.IsStatic && ps.Length > 0 && ps[0].ParameterType == typeof(PlayerID);
+            var to = aimed ? NetworkManager.Player((PlayerID)__args[0]) : NetworkManager.host;
+            if (!to) return !aimed;
+            int at = Array.FindIndex(ps, p => p.ParameterType == typeof(RPCInfo));
+            if (at >= 0) __args[at] = new RPCInfo(to, from ? from.playerModule.localPlayerId : null);
+            if (ReferenceEquals(to, from)) return true;
+            NetworkManager.Later(to, () => { passing = true; __originalMethod.Invoke(__instance, __args); });
+            return false;
+        }
     }
 
     public class SyncVar<T>
@@ -125,7 +174,8 @@ namespace PurrNet.Utils
 {
     public static class ApplicationContext
     {
-        public static bool isClone { get; set; } = Environment.GetEnvironmentVariable("PURRNET_CLONE") is "1" or "true";
+        static readonly bool setting = Environment.GetEnvironmentVariable("PURRNET_CLONE") is "1" or "true";
+        public static bool isClone => setting || NetworkManager.acting;
     }
 
     public static class ClonesContext

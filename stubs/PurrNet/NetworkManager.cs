@@ -1,9 +1,11 @@
-// Stand-in for PurrNet's NetworkManager and its modules: servers, clients and players of one process, talking through LocalTransport.
-// Host entry points: a GameObject with NetworkManager (+ LocalTransport, + an AuthenticationBehaviour) and StartHost(); another
-// manager's StartClient() connects to the first manager running a server on a LocalTransport. Messages between two managers
-// are delivered in the receiver's Update on a later frame; a host's server and its own client talk at once.
+// Stand-in for PurrNet's NetworkManager and its modules: servers, clients and players of one process, talking in process.
+// Host entry points: a GameObject with NetworkManager (+ LocalTransport or UDPTransport, + an AuthenticationBehaviour) and StartHost();
+// another manager's StartClient() connects to the first manager running a server on the same kind of transport. Messages between
+// two managers are delivered in the receiver's Update on a later frame; a host's server and its own client talk at once.
 // main: the first manager to awake, replaced by one that starts a server while main runs none. A started manager is DontDestroyOnLoad.
 // main spawns the live NetworkIdentities: server side while its server runs, client side once its own client is a player.
+// Every other manager is a joined game instance (another player's machine) sharing main's objects: what is delivered to it, its
+// player's input and owner callbacks, and its OnEarlySpawn run as that instance (EngineLoop.instance; there `main` is that manager).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,6 +13,7 @@ using PurrNet.Authentication;
 using PurrNet.Logging;
 using PurrNet.Modules;
 using PurrNet.Packing;
+using PurrNet.Steam;
 using PurrNet.Transports;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -26,7 +29,9 @@ namespace PurrNet
     public partial class NetworkManager : MonoBehaviour
     {
         static NetworkManager _main;
-        public static NetworkManager main => _main ? _main : null;
+        public static NetworkManager main => acting ?? host;
+        internal static NetworkManager host => _main ? _main : null;
+        internal static NetworkManager acting => EngineLoop.instance is NetworkManager m && m ? m : null;
 
         [SerializeField] GenericTransport _transport;
         PlayersManager _players;
@@ -58,7 +63,11 @@ namespace PurrNet
         public event Action<ConnectionState> onClientConnectionState;
         public int playerCount => playerModule.players.Count;
 
-        void Awake() { if (!main) _main = this; }
+        void Awake()
+        {
+            if (!_main) _main = this;
+            Rpcs.Patch();
+        }
 
         void OnDestroy()
         {
@@ -72,15 +81,28 @@ namespace PurrNet
             while (inbox.Count > 0 && inbox.Peek().frame < Time.frameCount)
             {
                 var act = inbox.Dequeue().act;
-                try { act(); } catch (Exception e) { Debug.LogException(e); }
+                try { As(ReferenceEquals(this, _main) ? null : this, act); } catch (Exception e) { Debug.LogException(e); }
             }
             SpawnPass();
         }
 
-        static void Later(NetworkManager to, Action act) => to.inbox.Enqueue((Time.frameCount, act));
+        internal static void Later(NetworkManager to, Action act) => to.inbox.Enqueue((Time.frameCount, act));
         void Post(NetworkManager to, Action act) { if (ReferenceEquals(to, this)) act(); else Later(to, act); }
         void SetClientState(ConnectionState s) { _clientState = s; onClientConnectionState?.Invoke(s); }
         IEnumerable<NetworkManager> Peers() => playerConns.Values.Select(k => conns[k]).Where(m => !ReferenceEquals(m, this)).ToArray();
+
+        // Runs a as the game instance of m (null: the host's).
+        internal static void As(NetworkManager m, Action a)
+        {
+            var who = EngineLoop.instance;
+            EngineLoop.instance = m;
+            try { a(); } finally { EngineLoop.instance = who; }
+        }
+
+        // InstanceOf: the joined instance whose player is p (null for the host's own player, or none). Player: p's instance, the host's too.
+        internal static NetworkManager InstanceOf(PlayerID? p) =>
+            p is { } id && _main && _main.playerConns.TryGetValue(id, out var k) && _main.conns.TryGetValue(k, out var m) && !ReferenceEquals(m, _main) ? m : null;
+        internal static NetworkManager Player(PlayerID p) => InstanceOf(p) ?? (_main && _main.playerModule.localPlayerId == p ? _main : null);
 
         public void RegisterEvents(IPurrEvents e)
         {
@@ -111,9 +133,9 @@ namespace PurrNet
         public void StartServer()
         {
             if (serverOn) return;
-            if (transport is not LocalTransport) { PurrLogger.Log($"{transport.GetType().Name} can't start a server here (no Steam client)."); return; }
+            if (transport is SteamTransport) { PurrLogger.Log($"{transport.GetType().Name} can't start a server here (no Steam client)."); return; }
             serverOn = true;
-            if (!main || !main.isServer) _main = this;
+            if (!_main || !_main.isServer) _main = this;
             DontDestroyOnLoad(gameObject);
             foreach (var e in events.ToArray()) e.Subscribe(this, true);
             if (!hosting) SpawnPass();
@@ -125,8 +147,8 @@ namespace PurrNet
             DontDestroyOnLoad(gameObject);
             SetClientState(ConnectionState.Connecting);
             foreach (var e in events.ToArray()) e.Subscribe(this, false);
-            var s = transport is not LocalTransport ? null : serverOn ? this
-                : GameObject.allLive.SelectMany(g => g.GetComponents<NetworkManager>()).FirstOrDefault(m => m.serverOn && m.transport is LocalTransport);
+            var s = transport is SteamTransport ? null : serverOn ? this
+                : GameObject.allLive.SelectMany(g => g.GetComponents<NetworkManager>()).FirstOrDefault(m => m.serverOn && m.transport.GetType() == transport.GetType());
             server = s;
             if (s) Post(s, () => s.Accept(this));
             else
@@ -243,12 +265,17 @@ namespace PurrNet
 
         internal void SpawnPass()
         {
-            if (!ReferenceEquals(main, this)) return;
+            if (!ReferenceEquals(_main, this)) return;
             bool s = serverOn, c = playerModule.localPlayerId.HasValue;
             if (!s && !c) return;
             NetworkIdentity.all.RemoveAll(i => i.destroyed);
+            var joined = Peers().Where(p => p.playerModule.localPlayerId.HasValue).ToArray();
             foreach (var i in NetworkIdentity.all.ToArray())
-                if (i.awoken && !i.destroyed && !i.gameObject.isAsset) i.Spawn(this, s, c);
+                if (i.awoken && !i.destroyed && !i.gameObject.isAsset)
+                {
+                    i.Spawn(this, s, c);
+                    foreach (var p in joined) i.SpawnOn(p);
+                }
         }
     }
 }

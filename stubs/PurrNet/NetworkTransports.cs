@@ -1,4 +1,5 @@
-// Stand-in for PurrNet's transports and authentication: in-process LocalTransport, a SteamTransport that never connects, payload checks.
+// Stand-in for PurrNet's transports and authentication: LocalTransport (a solo session), UDPTransport (a network lobby others join;
+// here an in-process connection, as LocalTransport's), a SteamTransport that never connects, payload checks.
 using System.Threading.Tasks;
 using PurrNet.Transports;
 using UnityEngine;
@@ -10,6 +11,7 @@ namespace PurrNet.Transports
     public readonly record struct Connection(int connectionId);
     public abstract class GenericTransport : MonoBehaviour { }
     public class LocalTransport : GenericTransport { }
+    public class UDPTransport : GenericTransport { }
 }
 
 namespace PurrNet.Steam

@@ -38,7 +38,7 @@ namespace PurrNet.Prediction
                 var old = _owner;
                 if (old == value) return;
                 _owner = value;
-                OnViewOwnerChanged(old, value);
+                NetworkManager.As(NetworkManager.InstanceOf(value), () => OnViewOwnerChanged(old, value));
             }
         }
 
@@ -66,18 +66,18 @@ namespace PurrNet.Prediction
         {
             LateAwake();
             Init();
-            if (_owner.HasValue) OnViewOwnerChanged(null, _owner);
+            if (_owner.HasValue) NetworkManager.As(NetworkManager.InstanceOf(_owner), () => OnViewOwnerChanged(null, _owner));
         }
 
         internal void DoStart() { simStarted = true; SimulationStart(); }
         internal void DoDestroyed() => Destroyed();
         internal abstract void Init();
         internal virtual void GatherInput() { }
+        internal virtual void SendInput() { }
         internal virtual void PrepareInput(bool local) { }
         internal abstract void Tick(float delta);
         internal abstract void CaptureUnity();
         internal abstract void View(bool late);
-        internal virtual void Deliver(object input) => throw new InvalidOperationException($"{GetType().Name} takes no input");
     }
 
     public abstract class PredictedIdentity<STATE> : PredictedIdentity where STATE : struct, IPredictedData<STATE>
@@ -107,12 +107,12 @@ namespace PurrNet.Prediction
     }
 
     // Input: the local owner's is gathered by UpdateInput each frame, then GetFinalInput and SanitizeInput at the tick.
-    // Another player's is the one delivered for this tick (sanitized), else its last one through ModifyExtrapolatedInput.
+    // A joined instance's owner finishes it on its side (SendInput) for the next tick; without one, the last repeats through ModifyExtrapolatedInput.
     public abstract class PredictedIdentity<INPUT, STATE> : PredictedIdentity<STATE>
         where INPUT : struct, IPredictedData where STATE : struct, IPredictedData<STATE>
     {
         INPUT _input, _pending, _last;
-        INPUT? _delivered;
+        bool _sent;
         public ref INPUT currentInput => ref _input;
 
         protected virtual void Simulate(INPUT input, ref STATE state, float delta) { }
@@ -123,7 +123,13 @@ namespace PurrNet.Prediction
         protected override void Simulate(ref STATE state, float delta) => Simulate(_input, ref state, delta);
 
         internal override void GatherInput() => UpdateInput(ref _pending);
-        internal override void Deliver(object input) => _delivered = (INPUT)input;
+
+        internal override void SendInput()
+        {
+            GetFinalInput(ref _pending);
+            SanitizeInput(ref _pending);
+            _sent = true;
+        }
 
         internal override void PrepareInput(bool local)
         {
@@ -131,14 +137,12 @@ namespace PurrNet.Prediction
             {
                 GetFinalInput(ref _pending);
                 SanitizeInput(ref _pending);
+            }
+            if (local || _sent)
+            {
                 _input = _pending;
                 _pending = default;
-            }
-            else if (_delivered is { } d)
-            {
-                _input = d;
-                _delivered = null;
-                SanitizeInput(ref _input);
+                _sent = false;
             }
             else if (owner.HasValue)
             {

@@ -1,12 +1,9 @@
 // Stand-in for PurrNet's PredictionManager: ticks every registered predicted identity at the fixed step inside the Unity loop (host authoritative, no rollback).
 // Host / test entry points (place one PredictionManager in each scene that has predicted identities; set Time.fixedDeltaTime for the tick rate):
-//   public void DeliverInput<TInput>(PredictedIdentity identity, TInput input) where TInput : struct, IPredictedData
-//       another player's input for that identity (the host's part of that client's packets), used at the next tick, sanitized;
-//       afterwards it is repeated through ModifyExtrapolatedInput until a new one arrives.
-//   public void RunInputAs(PlayerID player, bool on = true)
-//       identities owned by `player` gather their input through their own UpdateInput / GetFinalInput / SanitizeInput, like the
-//       local player's (so a test makes player 2 act by setting the fields of that player's PlayerInputManager).
 //   public uint randomSeed (random.seed is derived from it and the tick), public int tick.
+// Input: identities owned by the local player gather it through their own UpdateInput each frame, then GetFinalInput / SanitizeInput
+// at the tick. Those of a joined instance's player do all three as that instance, on its own keyboard, at the end of its frame (before
+// the host's view), and send it for the next tick; without a new one, a player's last input repeats.
 // Loop: each FixedUpdate is one tick (before the physics step): SimulationStart for new identities, input, Simulate + timers,
 // GetUnityState. LateUpdate: UpdateInput of the local identities, then UpdateView (+ timers' view event) and LateUpdateView.
 // Identities register when the manager awakes (all live objects) or when they are enabled later; hierarchy.Create registers a whole prefab.
@@ -27,14 +24,14 @@ namespace PurrNet.Prediction
         internal readonly Dictionary<PredictedComponentID, PredictedIdentity> byId = new();
         internal readonly Dictionary<PredictedObjectID, (GameObject go, List<PredictedIdentity> members)> objects = new();
         readonly Dictionary<GameObject, PredictedObjectID> objectIds = new();
-        readonly HashSet<PlayerID> inputAs = new();
+        NetworkManager _network;
         uint lastObject;
 
         public PredictedHierarchy hierarchy { get; private set; }
         public PredictedPlayers players { get; private set; }
         public PredictedRandomSystem random { get; private set; }
         public PredictedTime time { get; private set; }
-        public NetworkManager networkManager { get; private set; }
+        public NetworkManager networkManager => NetworkManager.acting ?? _network;
         public int tick { get; private set; }
         public bool isReplaying => false;
         public bool isVerified => true;
@@ -42,9 +39,6 @@ namespace PurrNet.Prediction
         public bool isSetup => networkManager && (networkManager.isServer || networkManager.isClient);
         public PlayerID? localPlayer => networkManager ? networkManager.playerModule.localPlayerId : null;
         public PlayerID localPlayerForced => localPlayer ?? default;
-
-        public void DeliverInput<TInput>(PredictedIdentity identity, TInput input) where TInput : struct, IPredictedData => identity.Deliver(input);
-        public void RunInputAs(PlayerID player, bool on = true) { if (on) inputAs.Add(player); else inputAs.Remove(player); }
 
         public void SetOwnership(PredictedObjectID? id, PlayerID? owner)
         {
@@ -78,9 +72,9 @@ namespace PurrNet.Prediction
         void Hook()
         {
             var nm = NetworkManager.main;
-            if (!nm || ReferenceEquals(nm, networkManager)) return;
+            if (!nm || ReferenceEquals(nm, _network)) return;
             Unhook();
-            networkManager = nm;
+            _network = nm;
             nm.playerModule.onPlayerJoined += players.Add;
             nm.playerModule.onPlayerLeft += players.Remove;
             foreach (var p in nm.playerModule.players) players.Add(p);
@@ -88,9 +82,9 @@ namespace PurrNet.Prediction
 
         void Unhook()
         {
-            if (networkManager is null) return;
-            networkManager.playerModule.onPlayerJoined -= players.Add;
-            networkManager.playerModule.onPlayerLeft -= players.Remove;
+            if (_network is null) return;
+            _network.playerModule.onPlayerJoined -= players.Add;
+            _network.playerModule.onPlayerLeft -= players.Remove;
         }
 
         internal PredictedObjectID ObjectId(GameObject g)
@@ -147,7 +141,7 @@ namespace PurrNet.Prediction
             return identities.ToArray();
         }
 
-        bool Local(PredictedIdentity i) => i.owner is { } o && (o == localPlayer || inputAs.Contains(o));
+        bool Local(PredictedIdentity i) => i.owner is { } o && o == localPlayer;
 
         static void Run(PredictedIdentity i, Action a)
         {
@@ -189,6 +183,8 @@ namespace PurrNet.Prediction
             Flush();
             var all = Live();
             foreach (var i in all) if (Local(i)) Run(i, i.GatherInput);
+            foreach (var i in all)
+                if (NetworkManager.InstanceOf(i.owner) is { } m) Run(i, () => NetworkManager.As(m, () => { i.GatherInput(); i.SendInput(); }));
             foreach (var i in all)
                 Run(i, () =>
                 {

@@ -11,10 +11,12 @@ using UnityEngine.SceneManagement;
 namespace UnityEngine
 {
     // Host entry points: Frame(dt) advances one frame, Build(action) defers messages while the host assembles objects,
-    // Reset() starts fresh, quitRequested is set by Application.Quit.
+    // Reset() starts fresh, quitRequested is set by Application.Quit. instance: the game instance whose code runs now (null: the
+    // host's; the PurrNet stand-in sets a joined one, the host for its `as` command); a frame always runs as the host.
     public static class EngineLoop
     {
         public static bool quitRequested;
+        public static object instance;
         internal static int defer;
         static readonly List<Behaviour> pending = new(), behaviours = new();
         static readonly List<Coroutine> coroutines = new();
@@ -49,6 +51,13 @@ namespace UnityEngine
         }
 
         public static void Frame(float dt)
+        {
+            var who = instance;
+            instance = null;
+            try { RunFrame(dt); } finally { instance = who; }
+        }
+
+        static void RunFrame(float dt)
         {
             Install();
             Time.frameCount++;
@@ -90,6 +99,7 @@ namespace UnityEngine
             behaviours.Clear(); pending.Clear(); coroutines.Clear(); destroys.Clear();
             defer = 0;
             quitRequested = false;
+            instance = null;
             Time.Reset();
             SceneManager.ResetState();
             PlayerPrefs.ResetMemory();

@@ -17,12 +17,11 @@ public class FightingTests
         return p;
     }
 
-    // A second player (id 2) at dist in front of p, facing p (or away), acting through its own input manager.
+    // A joined player (instance 2, acting on its own keyboard through `as 2 ...`) at dist in front of p, facing p (or away).
     static PlayerManager Other(PlayerManager p, float dist = 1.5f, bool away = false)
     {
         var pm = p.predictionManager;
-        var id = new PlayerID(2);
-        pm.RunInputAs(id);
+        var id = Host.Join().playerModule.localPlayerId.Value;
         var f = p.transform.forward;
         var g = pm.hierarchy.GetGameObject(pm.hierarchy.Create(Host.player, p.transform.position + f * dist, Quaternion.LookRotation(away ? f : -f), id));
         Host.Run(.1f);
@@ -146,7 +145,7 @@ public class FightingTests
         var q = Other(p, 1.5f, away);
         var s = Sword(p); var t = Sword(q);
         if (parry) { Host.Key("mouse1", true, true); Host.Run(.1f); }
-        q.InputManager.rightClickStart = true; Host.Frame(); Host.Frame(); q.InputManager.rightClickStart = false;
+        Host.Command("as 2 press mouse2"); Host.Frame(); Host.Frame();
         if (!parry) { Host.Run(.2f); Host.Key("mouse1", true, true); }
         Host.Run(.3f);
         Assert.Equal(hp, Hp(q), 0);
@@ -243,7 +242,7 @@ public class FightingTests
     static float Stroll(PlayerManager q)
     {
         var a = q.transform.position;
-        q.InputManager.vertical = 1; Host.Run(1f); q.InputManager.vertical = 0; Host.Run(.3f);
+        Host.Command("as 2 press w"); Host.Run(1f); Host.Command("as 2 release w"); Host.Run(.3f);
         return Vector3.Distance(a, q.transform.position);
     }
 
@@ -261,7 +260,7 @@ public class FightingTests
         var q = Other(p);
         Sword(q).swordEnchantments.currentState = new SwordEnchantments.State { isEnchanted = true, enchantmentType = type };
         var a = p.transform.position;
-        q.InputManager.leftClickStart = true; Host.Frame(); Host.Frame(); q.InputManager.leftClickStart = false;
+        Host.Command("as 2 tap mouse1"); Host.Frame(); Host.Frame();
         Host.Run(.4f);
         Assert.Equal(farther, Vector3.Distance(a, p.transform.position) > .25f);
         float hp = Hp(p);
@@ -315,7 +314,7 @@ public class FightingTests
     [Fact]
     public void SlimeBallSlowsPlayersAndSlimesDummiesAndEnemies()
     {
-        var p = Local("Training Area");
+        var p = Arena();
         var q = Other(p, 3, true);
         var at = q.transform.position;
         float walk = Stroll(q);
@@ -326,6 +325,7 @@ public class FightingTests
         Throw();
         Assert.False(ball);
         Assert.True(Stroll(q) < walk / 2);
+        Local("Training Area");
         var dummy = Object.FindFirstObjectByType<TrainingDummy>();
         var slime = Object.FindFirstObjectByType<EnemyHealth>();
         Make<Transform>("Slime Ball", dummy.transform.position + Vector3.up * 3.5f);

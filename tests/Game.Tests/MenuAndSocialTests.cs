@@ -71,11 +71,9 @@ public class MenuAndSocialTests : IDisposable
         Host.Run(1.5f);
         Assert.Equal("****, you DAMNED **** mist", Host.Get<TMP_Text>(chat, "typedText").text);
 
-        // the client's message appears over its head
+        // the client's message, typed on its own keyboard, appears over its head
         var other = Other().GetComponent<PlayerChatManager>();
-        other.EnterInput();
-        Host.Get<TMP_InputField>(other, "inputField").text = "crap!";
-        other.EnterInput();
+        Host.Command("as 2 type crap!");
         Host.Run(1.5f);
         var bubble = Host.Get<TMP_Text>(other, "messagePopUp");
         Assert.True(bubble.transform.parent.gameObject.activeInHierarchy);
@@ -112,7 +110,6 @@ public class MenuAndSocialTests : IDisposable
         Assert.Single(Enumerable.Range(0, c.observerHatParent.childCount), i => c.observerHatParent.GetChild(i).name.StartsWith("Hat Crown"));
         // a client's choice reaches its player through its input and shows on the body others see
         var other = Other().GetComponent<PlayerCosmetics>();
-        UnityEngine.Object.FindFirstObjectByType<PredictionManager>().RunInputAs(other.owner.Value);
         other.UpdateHat("Helmet");
         Host.Run(.2f);
         Assert.StartsWith("Hat Helmet", other.observerHatParent.GetChild(0).name);
@@ -208,6 +205,9 @@ public class MenuAndSocialTests : IDisposable
         Host.Run(.5f);
         Assert.DoesNotContain(PlayerManager.players.Values, p => p);
         Assert.False(LoadingScreen.isLoading);
+        // a lobby others joined: the host's quitting sends everyone back
+        Assert.NotNull(Find("Messages/Shutdown"));
+        Assert.DoesNotContain(GameObject.allLive.SelectMany(g => g.GetComponents<NetworkManager>()), m => m.isServer || m.isClient);
     }
 
     [Fact]

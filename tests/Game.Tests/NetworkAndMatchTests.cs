@@ -19,7 +19,11 @@ public class NetworkAndMatchTests
     static GameObject Ui(string path) => All.First(g => Host.Path(g.transform).EndsWith(path));
     static int Ores => All.Count(g => g.GetComponent<InteractableOre>());
     static PlayerManager P(ulong id) => PlayerManager.players.GetValueOrDefault(id) is { } p && p ? p : null;
-    static void Name(ulong id, string n) => Find<PredictionManager>().DeliverInput(P(id), new PlayerManager.Input { steamUsername = n });
+    static void Until(System.Func<bool> cond)
+    {
+        for (var w = System.Diagnostics.Stopwatch.StartNew(); !cond() && w.ElapsedMilliseconds < 5000; System.Threading.Thread.Sleep(2)) Host.Frame();
+        Assert.True(cond());
+    }
     static void Kill(ulong id) { P(id).transform.position = new Vector3(0, 5, 0); Host.Run(0.1f); }
     static void Lives(ulong id, int n)
     {
@@ -33,9 +37,7 @@ public class NetworkAndMatchTests
         Host.Start("Lobby");
         for (int i = 0; i < clients; i++) Host.Join();
         NetworkManager.main.sceneModule.LoadSceneAsync("Mines");
-        Host.Run(3.6f);
-        for (ulong i = 2; i < 2 + (ulong)clients; i++) Name(i, "Clone " + i);
-        Host.Run(0.1f);
+        Host.Run(3.7f);
     }
 
     static string EndText()
@@ -85,19 +87,20 @@ public class NetworkAndMatchTests
         else Assert.Equal(2ul, c.playerModule.localPlayerId.Value.id.value);
     }
 
+    // Player 2 is a joined instance acting on its own keyboard (`as 2 ...`), named by the game as a clone.
     [Fact]
     public void ReadyUpShrineTogglesAndLoadsTheNextMap()
     {
         Host.Start("Lobby");
         Host.Join();
         Host.Run(3.5f);
+        Assert.Equal("Steamless Clone", P(2).currentState.username);
+        Assert.True(PlayerNamesDatabase.TryGetPlayerName(new PlayerID(2), out var name) && name == "Steamless Clone");
         var shrine = Find<ReadyUpShrine>();
         var text = Host.Get<TMP_Text>(shrine, "readyPlayersText");
-        var pm = Find<PredictionManager>();
         P(1).transform.position = new Vector3(-.6f, 21, 4.3f);
         P(2).transform.position = new Vector3(.6f, 21, 4.3f);
-        pm.DeliverInput(P(2).CameraData, new PlayerCameraData.Input { CameraPosition = new Vector3(.6f, 21.75f, 4.3f), CameraForward = Vector3.forward });
-        Host.Run(0.2f);
+        Host.Run(0.5f);
         Assert.Equal("0/2", text.text);
         Host.Key("Interact", true, true);
         Host.Run(0.4f);
@@ -108,7 +111,7 @@ public class NetworkAndMatchTests
         Host.Run(0.4f);
         Assert.Equal("0/2", text.text);
         Host.Key("Interact", true, true);
-        pm.DeliverInput(P(2).InteractManager, new PlayerInteractManager.Input { interactStart = true });
+        Host.Command("as 2 tap e");
         Host.Run(0.3f);
         Assert.Equal("Starting...", text.text);
         Assert.True(Ui("Candles/All").activeSelf);
@@ -117,6 +120,13 @@ public class NetworkAndMatchTests
         Host.Run(0.5f);
         Assert.Contains(Scene, Host.mapDatabase.maps);
         Assert.True(MapPool.hasLastMap);
+        Host.Run(3.5f);
+        var (a, b) = (P(1).transform.position, P(2).transform.position);
+        Host.Command("as 2 press w");
+        Host.Run(0.5f);
+        Host.Command("as 2 release w");
+        Assert.Equal(a, P(1).transform.position);
+        Assert.True(Vector3.Distance(b, P(2).transform.position) > 1);
     }
 
     [Theory]
@@ -179,7 +189,7 @@ public class NetworkAndMatchTests
     static void Keyboard(string key, bool down) { Host.Key(key, down); Host.Run(0.1f); }
 
     [Theory]
-    [InlineData(true, false, "Clone 2 Wins!")]
+    [InlineData(true, false, "Steamless Clone Wins!")]
     [InlineData(true, true, "Nobody Wins!")]
     public void LastPlayerStandingWins(bool hostDies, bool cloneDies, string shown)
     {
@@ -193,42 +203,40 @@ public class NetworkAndMatchTests
         Assert.Equal(wins, now);
     }
 
+    // Kick and ban reach the joined instance: its connection closes and its menu (the one screen) shows why; the host's server
+    // runs on, so Play Online takes the host back into its lobby, where a kicked player may join again and a banned one may not.
     [Fact]
     public void HostKicksAndBansFromThePlayersList()
     {
         Host.Start("Lobby");
-        Host.Join();
-        var c3 = Host.Join();
+        var c = Host.Join(null, true);
         Host.Run(3.5f);
-        Name(2, "Clone 2"); Name(3, "Clone 3");
-        Host.Run(0.1f);
-        Host.Key("OpenPause", true, true);
-        Host.Run(0.1f);
-        Assert.True(Host.Click("Main/Settings") && Host.Click("Tabs/Players"));
-        Host.Run(0.1f);
-        var rows = Ui("Players/List").GetComponentsInChildren<PlayerVolumeSlider>();
-        Assert.Equal(new[] { "Clone 2", "Clone 3" }, rows.Select(r => r.username.text).OrderBy(n => n));
-        Assert.All(rows, r => Assert.True(r.kickButton.activeSelf && r.banButton.activeSelf));
-        var row3 = rows.First(r => r.username.text == "Clone 3");
-        row3.slider.value = .8f;
-        Assert.Equal(.8f, PlayerPrefs.GetFloat("Player Volume: Clone 3"));
-        Assert.Equal(.8f, P(3).voiceAudioSource.volume);
-
-        // PleaseLeave / IBanishYou are static RPCs that run on the host here and stop its own client 250 ms (real time) later:
-        // keep the host's server up through that so the banned clone's next connection meets it.
-        NetworkManager.main.GetComponent<MoveBackToMenuOnDisconnect>().enabled = false;
-        Assert.True(UnityEngine.EventSystems.EventSystem.Click(rows.First(r => r != row3).kickButton));
-        Assert.True(UnityEngine.EventSystems.EventSystem.Click(row3.banButton));
-        Host.Frame();
-        Assert.Null(P(2));
-        Assert.Null(P(3));
-        Assert.Contains(2ul, NetworkManager.main.GetComponent<GameAuthenticator>().bannedUserIDs);
-        c3.StopClient();
-        var again = Host.Join();
-        Assert.Equal(ConnectionState.Connected, again.clientState);
-        Host.Run(0.1f);
-        Assert.Equal(ConnectionState.Disconnected, again.clientState);
-        Assert.Null(again.playerModule.localPlayerId);
+        for (int round = 0; round < 2; round++)
+        {
+            Host.Key("OpenPause", true, true);
+            Host.Run(0.1f);
+            Assert.True(Host.Click("Main/Settings") && Host.Click("Tabs/Players"));
+            Host.Run(0.1f);
+            var row = Assert.Single(Ui("Players/List").GetComponentsInChildren<PlayerVolumeSlider>());
+            Assert.Equal("Steamless Clone", row.username.text);
+            Assert.True(row.kickButton.activeSelf && row.banButton.activeSelf);
+            row.slider.value = .8f;
+            Assert.Equal(.8f, PlayerPrefs.GetFloat("Player Volume: Steamless Clone"));
+            Assert.Equal(.8f, row.player.voiceAudioSource.volume);
+            Assert.True(UnityEngine.EventSystems.EventSystem.Click(round == 0 ? row.kickButton : row.banButton));
+            Until(() => Scene == "Main Menu");
+            Host.Run(0.5f);
+            Assert.Equal(ConnectionState.Disconnected, c.clientState);
+            Assert.Equal(1, NetworkManager.main.playerCount);
+            Assert.True(Ui(round == 0 ? "Messages/Kicked" : "Messages/Banned").activeSelf);
+            Assert.Equal(round == 1, NetworkManager.main.GetComponent<GameAuthenticator>().bannedUserIDs.Contains(2));
+            Assert.True(Host.Click("Play Online"));
+            Until(() => Scene == "Lobby");
+            c = Host.Join(null, true);
+            Host.Run(3.5f);
+            Assert.Equal(round == 0, c.isClient);
+        }
+        Assert.True(Ui("Messages/Banned").activeSelf);
     }
 
     [Fact]
@@ -241,7 +249,7 @@ public class NetworkAndMatchTests
         Host.Run(0.1f);
         var first = sm.spectatingPlayer;
         Assert.Contains(first, new ulong[] { 2, 3 });
-        Assert.Equal($"Spectating Clone {first}...", Ui("Spectating Manager/HUD/Text").GetComponent<TMP_Text>().text);
+        Assert.Equal("Spectating Steamless Clone...", Ui("Spectating Manager/HUD/Text").GetComponent<TMP_Text>().text);
         Assert.True(Host.Get<GameObject>(P(first).InteractManager, "HUD").activeSelf);
         Assert.True(Host.Click("Buttons/Next"));
         Host.Run(0.1f);
