@@ -53,8 +53,9 @@ public static partial class Host
 
         var c = cosmeticsData = ScriptableObject.CreateInstance<CosmeticsData>();
         c.defaultPlayerMaterial = Mat("Player"); c.recolorMaterial = Mat("ReColor");
-        c.colorData = Array.ConvertAll(new[] { "Red", "Blue", "Green", "Yellow", "Gold" },
-            n => new ColorData { id = n, material = Mat("Player " + n), overrideColor = Color.white, steamAchievement = n == "Gold" ? "WINS" : "" });
+        c.colorData = Array.ConvertAll(new[] { ("Red", new Color(.8f, .1f, .1f)), ("Blue", new Color(.1f, .3f, .9f)), ("Green", new Color(.1f, .7f, .2f)),
+            ("Yellow", new Color(.95f, .85f, .1f)), ("Gold", new Color(1, .75f, .2f)) },
+            n => new ColorData { id = n.Item1, material = Mat("Player " + n.Item1), overrideColor = n.Item2, steamAchievement = n.Item1 == "Gold" ? "WINS" : "" });
         c.eyesData = Array.ConvertAll(new[] { "Normal", "Happy", "Angry" }, n => new EyesData { id = n, eyes = Mat("Eyes " + n), steamAchievement = "" });
         c.mouthData = Array.ConvertAll(new[] { "Smile", "Frown", "Open" }, n => new MouthData { id = n, mouth = Mat("Mouth " + n), mouthPreset = Preset(n), steamAchievement = "" });
         c.hatData = Array.ConvertAll(new[] { "None", "Helmet", "Crown" }, n => new HatData { id = n, hat = GameObject.NewPrefab("Hat " + n), steamAchievement = n == "Crown" ? "NO_DIE" : "" });

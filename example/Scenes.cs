@@ -263,7 +263,7 @@ public static partial class Host
         return gm;
     }
 
-    // Wardrobe: interact opens the customization canvas with a tab per cosmetic kind, a button per cosmetic id.
+    // Wardrobe: interact opens the customization canvas with a tab per cosmetic kind, its buttons (one per cosmetic id) a tab group.
     static void Wardrobe()
     {
         var w = Box("Wardrobe", new Vector3(6, 21, 6), new Vector3(1.5f, 2, 1), LayerMask.NameToLayer("Interactable"));
@@ -284,9 +284,11 @@ public static partial class Host
         foreach (var k in kinds)
         {
             var page = Tab(ui.gameObject, k.tab);
+            page.AddComponent<TabGroup>();
             for (int i = 0; i < k.ids.Length; i++)
             {
                 var b = Button(page, k.ids[i], wardrobe, k.method, k.ids[i]);
+                b.gameObject.AddComponent<TabButton>();
                 if (!string.IsNullOrEmpty(k.locks[i]))
                 {
                     Off(b.gameObject, "Locked");
