@@ -147,6 +147,7 @@ public static partial class Host
             if (args[i] == "--script") foreach (var l in File.ReadAllLines(args[++i])) lines.Add(l);
             else scene = args[i];
         new Thread(() => { for (string l; (l = Console.ReadLine()) != null;) lines.Add(l); lines.Add("quit"); }) { IsBackground = true }.Start();
+        PurrNet.Voice.AudioDevices.SetDevices("Default Microphone");
         Start(scene);
         var clock = Stopwatch.StartNew();
         long frames = 0;
