@@ -134,7 +134,7 @@ public static partial class Host
             case "join": Join(arg == "" ? null : arg, true); break;
             case "wait": waiting = F(0); break;
             case "screen": Console.Write(Screen()); break;
-            case "quit": EngineLoop.quitRequested = true; break;
+            case "quit": Application.Quit(); break;
             default: Console.WriteLine("commands: press|release|tap <action|key>, look <dx> <dy>, click <path>, slide <path> <value>, type <text>, overlay on|off, mics <a,b>, join [version], wait <s>, screen, quit"); break;
         }
     }
