@@ -234,7 +234,7 @@ public static partial class Host
         flash.skinnedMeshRenderers = new[] { bodyMesh };
     }
 
-    // The pause menu (a canvas the player detaches at Start): main page, settings with the options tabs and players list.
+    // The pause menu (a canvas the player detaches at Start): main page, settings with the options tabs, Reset Tutorial and players list.
     static void BuildPauseMenu(GameObject p, PlayerPause pause)
     {
         var menu = Canvas(p, "Pause Menu");
@@ -248,6 +248,7 @@ public static partial class Host
         Button(main, "Quit Game", Add<QuitGameButton>(main), nameof(QuitGameButton.QuitGame));
         var back = Button(settings, "Back", settings, "SetActive", false); On(back, main, "SetActive", true);
         Options(settings);
+        Button(settings, "Reset Tutorial", p.GetComponent<PlayerTutorialManager>(), nameof(PlayerTutorialManager.ResetTutorial));
         var players = Tab(settings, "Players");
         var sliders = Add<PlayerVolumeSliders>(players);
         Set(sliders, "volumeSliderPrefab", VolumeSliderPrefab());
