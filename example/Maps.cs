@@ -50,7 +50,7 @@ public static partial class Host
         }
         Box("Death Zone", new Vector3(0, 5, 0), new Vector3(500, 2, 500), LayerMask.NameToLayer("DeathTrigger")).GetComponent<Collider>().isTrigger = true;
         if (variant == 1)
-            Box("Lava", new Vector3(s / 2, 20.1f, -s / 2), new Vector3(3, .4f, 3), LayerMask.NameToLayer("Flame Trigger")).GetComponent<Collider>().isTrigger = true;
+            Box("Lava", new Vector3(s / 3, 20.1f, -s / 3), new Vector3(3, .4f, 3), LayerMask.NameToLayer("Flame Trigger")).GetComponent<Collider>().isTrigger = true;
 
         SpawningStructuresAndPlayersState spawning = null;
         var gm = GameMachine(false, (g, sp) =>
