@@ -104,13 +104,31 @@ public static partial class Host
         var w = new StringWriter();
         w.WriteLine("scene: " + SceneManager.GetActiveScene().name);
         foreach (var p in PlayerManager.players.Values) if (p) w.WriteLine($"player {p.currentState.username} at {p.transform.position}");
-        foreach (var g in Live())
+        foreach (var p in PlayerManager.players.Values) if (p) w.WriteLine($"player {p.currentState.username} looks: {Looks(p.GetComponent<PlayerCosmetics>())}");
+        foreach (var g in Live().Where(g => Seen(g.transform)))
         {
             if (g.GetComponent<TMP_Text>() is { } t && !string.IsNullOrEmpty(t.text)) w.WriteLine($"{Path(g.transform)}: {t.text}");
             if (g.GetComponent<Slider>() is { } s) w.WriteLine($"{Path(g.transform)}: [{s.value:0.##}]");
             if (g.GetComponent<TMP_Dropdown>() is { options.Count: > 0 } d) w.WriteLine($"{Path(g.transform)}: <{d.options[d.value].text}>");
+            if (g.transform.Find("Life 1")) w.WriteLine($"{Path(g.transform)}: lives {Enumerable.Range(0, g.transform.childCount).Count(i => g.transform.GetChild(i).name.StartsWith("Life") && g.transform.GetChild(i).gameObject.activeSelf)}");
         }
+        w.WriteLine("playing: " + string.Join(", ", Live().SelectMany(g => g.GetComponents<AudioSource>()).Where(a => a.isPlaying && a.volume > 0).Select(a => a.clip.name)));
+        if (PlayerManager.players.Values.FirstOrDefault(p => p && p.isOwner) is { } me) w.WriteLine("voice: " + (me.GetComponent<PurrNet.Voice.PurrVoicePlayer>().muted ? "muted" : "on"));
         return w.ToString();
+    }
+
+    // Shown unless a CanvasGroup above it is faded out.
+    static bool Seen(Transform t) => !t || (t.GetComponent<CanvasGroup>() is not { alpha: 0 } && Seen(t.parent));
+
+    // What others see of a player: body, colour (a material's, or a recoloured body's tint), eyes, mouth, hat.
+    static string Looks(PlayerCosmetics c)
+    {
+        var (body, block) = (Get<SkinnedMeshRenderer>(c, "observerBody"), new MaterialPropertyBlock());
+        body.GetPropertyBlock(block);
+        var tint = Array.Find(cosmeticsData.colorData, d => d.overrideColor.Equals(block.GetColor("_ReColor"))).id;
+        var colour = string.Join("/", body.sharedMaterials.Select(m => m.name == "ReColor" ? tint ?? "untinted" : m.name.Replace("Player ", "")).Distinct());
+        string M(string f) => Get<SkinnedMeshRenderer>(c, f).sharedMaterials[0].name;
+        return $"{body.sharedMesh.name} body in {colour}, {M("observerEyes")}, {M("observerMouth")}, {string.Join(" ", c.observerHatParent.Cast<Transform>().Select(h => h.name))}";
     }
 
     static float waiting;

@@ -1,6 +1,6 @@
 // Stand-in for Unity's rendering types: materials, renderers, meshes with real data, cameras and effects keep state and draw nothing.
 // Host entry points: new Material(name), new Mesh(), new Sprite(); Camera.main is settable (else the first enabled Camera);
-//   ParticleSystem.isPlaying, VisualEffect.isPlaying.
+//   ParticleSystem.isPlaying, VisualEffect.isPlaying, MaterialPropertyBlock.GetColor (a renderer's block after GetPropertyBlock).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -43,6 +43,7 @@ namespace UnityEngine
         internal readonly Dictionary<int, object> props = new();
         public void SetInt(int nameID, int value) => props[nameID] = value;
         public void SetColor(string name, Color value) => props[Shader.PropertyToID(name)] = value;
+        public Color GetColor(string name) => props.TryGetValue(Shader.PropertyToID(name), out var c) && c is Color k ? k : default;
         internal static void CopyTo(Dictionary<int, object> from, Dictionary<int, object> to) { to.Clear(); foreach (var p in from) to[p.Key] = p.Value; }
     }
 
