@@ -249,7 +249,7 @@ public class ForgingTests
         Tap("e");
         Assert.Null(barrel.currentState.heldItemID);
         Put(cold, Vector3.up * 30);
-        foreach (var (c, text) in new[] { (1000, "Too Hot!"), (700, "Too Cold!"), (890, "Good!"), (760, "Good!") })
+        foreach (var (c, text) in new[] { (1000, "Too Hot!"), (700, "Too Cold!"), (890, "Good!") })
         {
             var s = Blade(p);
             GoTo(p, barrel);

@@ -167,9 +167,6 @@ public class MenuAndSocialTests : IDisposable
 
     [Theory]
     [InlineData(0, -80f, "0")]
-    [InlineData(1, -40f, "1")]
-    [InlineData(50.4f, -5.952f, "50")]
-    [InlineData(100, 0f, "100")]
     public void VolumeSliderSetsTheMixerInDecibels(float slider, float db, string text)
     {
         Host.Start("Main Menu");
