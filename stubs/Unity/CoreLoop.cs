@@ -205,7 +205,7 @@ namespace UnityEngine
         {
             if (owner.destroyed || !owner.go.activeInHierarchy)
             {
-                Debug.LogWarning($"Coroutine couldn't be started because the game object '{owner.name}' is inactive!");
+                Debug.LogWarning($"StartCoroutine on '{owner.name}' ignored: its object is inactive or destroyed.");
                 return null;
             }
             var c = new Coroutine { owner = owner };

@@ -257,7 +257,7 @@ namespace UnityEngine
         // mode: 0 original pose, 1 parent + world pose kept, 2 parent + local pose kept, 3 given world pose
         internal static T Make<T>(T original, Transform parent, int mode, Vector3 pos, Quaternion rot) where T : Object
         {
-            if (Object.Dead(original)) throw new ArgumentException("The Object you want to instantiate is null.");
+            if (Object.Dead(original)) throw new ArgumentException("Instantiate: the original is null or destroyed.");
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             if (original is ScriptableObject so)
             {

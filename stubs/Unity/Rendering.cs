@@ -1,5 +1,5 @@
 // Stand-in for Unity's rendering types: materials, renderers, meshes with real data, cameras and effects keep state and draw nothing.
-// Host entry points: new Material(name), new Mesh(), new Sprite(); Camera.main is settable (else the first enabled Camera);
+// Host entry points: new Material(name), new Mesh(), new Sprite(); Camera.main is the first enabled Camera;
 //   ParticleSystem.isPlaying, VisualEffect.isPlaying, MaterialPropertyBlock.GetColor (a renderer's block after GetPropertyBlock).
 using System;
 using System.Collections.Generic;
@@ -147,12 +147,6 @@ namespace UnityEngine
 
     public sealed class Camera : Behaviour
     {
-        static Camera chosen;
-        public static Camera main
-        {
-            get => chosen != null && chosen.isActiveAndEnabled ? chosen
-                : FindAll<Camera>().FirstOrDefault(c => c.isActiveAndEnabled);
-            set => chosen = value;
-        }
+        public static Camera main => FindAll<Camera>().FirstOrDefault(c => c.isActiveAndEnabled);
     }
 }

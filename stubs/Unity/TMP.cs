@@ -1,5 +1,5 @@
 // Stand-in for TextMesh Pro: text, input field and dropdown components that keep what the game sets; nothing is drawn.
-// Host entry points: TMP_Text.text; TMP_InputField.text and isFocused (set by ActivateInputField);
+// Host entry points: TMP_Text.text; TMP_InputField.text;
 //   TMP_Dropdown.value (fires onValueChanged) and options.
 using System.Collections.Generic;
 using UnityEngine;
@@ -18,11 +18,9 @@ namespace TMPro
     public class TMP_InputField : Selectable
     {
         public string text { get; set; } = "";
-        public bool isFocused { get; private set; }
-        public void ActivateInputField() => isFocused = true;
+        public void ActivateInputField() { }
         public void DeactivateInputField(bool clearSelection = false)
         {
-            isFocused = false;
             if (clearSelection && EventSystem.current != null && EventSystem.current.currentSelectedGameObject == gameObject)
                 EventSystem.current.SetSelectedGameObject(null);
         }
