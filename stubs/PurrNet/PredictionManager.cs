@@ -25,6 +25,7 @@ namespace PurrNet.Prediction
         internal int creating;
         readonly List<PredictedIdentity> identities = new(), toAwake = new();
         internal readonly Dictionary<PredictedComponentID, PredictedIdentity> byId = new();
+        readonly List<PredictedComponentID> deleted = new();
         internal readonly Dictionary<PredictedObjectID, (GameObject go, List<PredictedIdentity> members)> objects = new();
         readonly Dictionary<GameObject, PredictedObjectID> objectIds = new();
         readonly HashSet<PlayerID> inputAs = new();
@@ -120,7 +121,7 @@ namespace PurrNet.Prediction
             i.gone = true;
             identities.Remove(i);
             toAwake.Remove(i);
-            byId.Remove(i.id);
+            deleted.Add(i.id); // still found by id until the tick ends, as a destroyed Unity object lives to the frame's end
             if (objects.TryGetValue(i.id.objectId, out var e) && e.members.Remove(i) && e.members.Count == 0)
             {
                 objects.Remove(i.id.objectId);
@@ -144,6 +145,8 @@ namespace PurrNet.Prediction
         PredictedIdentity[] Live()
         {
             foreach (var dead in identities.Where(i => !i).ToArray()) Unregister(dead, false);
+            foreach (var id in deleted) byId.Remove(id);
+            deleted.Clear();
             return identities.ToArray();
         }
 

@@ -199,6 +199,7 @@ public class FightingTests
             m = Shroom(p, k);
             Host.Key("e", true, true); Host.Run(.5f);
             Assert.False(m);
+            Assert.Null(p.InteractManager.currentState.tempInteractable);
         }
         Assert.True(p.PlayerHealth.mushroomRegenTimer.isTimerRunning && p.Stamina.mushroomRegenTimer.isTimerRunning && p.Visuals.occlusionVisibilityTimer.isTimerRunning);
         Assert.NotNull(p.InteractManager.currentState.heldItem);
