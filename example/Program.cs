@@ -110,7 +110,7 @@ public static partial class Host
             if (g.GetComponent<TMP_Text>() is { } t && !string.IsNullOrEmpty(t.text)) w.WriteLine($"{Path(g.transform)}: {t.text}");
             if (g.GetComponent<Slider>() is { } s) w.WriteLine($"{Path(g.transform)}: [{s.value:0.##}]");
             if (g.GetComponent<TMP_Dropdown>() is { options.Count: > 0 } d) w.WriteLine($"{Path(g.transform)}: <{d.options[d.value].text}>");
-            if (g.transform.Find("Life 1")) w.WriteLine($"{Path(g.transform)}: lives {Enumerable.Range(0, g.transform.childCount).Count(i => g.transform.GetChild(i).name.StartsWith("Life") && g.transform.GetChild(i).gameObject.activeSelf)}");
+            if (g.transform.Find("Life 1")) w.WriteLine($"{Path(g.transform)}: lives {g.transform.Cast<Transform>().Count(c => c.name.StartsWith("Life") && c.gameObject.activeSelf)}");
         }
         w.WriteLine("playing: " + string.Join(", ", Live().SelectMany(g => g.GetComponents<AudioSource>()).Where(a => a.isPlaying && a.volume > 0).Select(a => a.clip.name)));
         if (PlayerManager.players.Values.FirstOrDefault(p => p && p.isOwner) is { } me) w.WriteLine("voice: " + (me.GetComponent<PurrNet.Voice.PurrVoicePlayer>().muted ? "muted" : "on"));
