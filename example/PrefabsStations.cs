@@ -143,7 +143,9 @@ public static partial class Host
     {
         var g = NewPrefab("Bouncy Mushroom", "Default");
         var b = Add<BoxCollider>(g); b.size = new Vector3(1.5f, .5f, 1.5f); b.center = new Vector3(0, .25f, 0);
-        var t = g.AddComponent<BoxCollider>(); t.size = new Vector3(1.4f, .4f, 1.4f); t.center = new Vector3(0, .7f, 0); t.isTrigger = true;
+        var trigger = Go(g, "Trigger");
+        trigger.layer = LayerMask.NameToLayer("Ignore Raycast");
+        var t = trigger.AddComponent<BoxCollider>(); t.size = new Vector3(1.4f, .4f, 1.4f); t.center = new Vector3(0, .7f, 0); t.isTrigger = true;
         Vis<MeshRenderer>(g, "Model");
         Body(g, true);
         var o = Add<BouncyObject>(g);

@@ -113,6 +113,7 @@ public static partial class Host
             if (g.GetComponent<TMP_Text>() is { } t && !string.IsNullOrEmpty(t.text)) w.WriteLine($"{Path(g.transform)}: {t.text}");
             if (g.GetComponent<Slider>() is { } s) w.WriteLine($"{Path(g.transform)}: [{s.value:0.##}]");
             if (g.GetComponent<TMP_Dropdown>() is { options.Count: > 0 } d) w.WriteLine($"{Path(g.transform)}: <{d.options[d.value].text}>");
+            if (g.transform.parent is { name: "Effects" }) w.WriteLine($"{Path(g.transform)}: effect on");
             if (g.transform.Find("Life 1")) w.WriteLine($"{Path(g.transform)}: lives {g.transform.Cast<Transform>().Count(c => c.name.StartsWith("Life") && c.gameObject.activeSelf)}");
         }
         w.WriteLine("playing: " + string.Join(", ", Live().SelectMany(g => g.GetComponents<AudioSource>()).Where(a => a.isPlaying && a.volume > 0).Select(a => a.clip.name)));
@@ -131,7 +132,7 @@ public static partial class Host
         var tint = Array.Find(cosmeticsData.colorData, d => d.overrideColor.Equals(block.GetColor("_ReColor"))).id;
         var colour = string.Join("/", body.sharedMaterials.Select(m => m.name == "ReColor" ? tint ?? "untinted" : m.name.Replace("Player ", "")).Distinct());
         string M(string f) => Get<SkinnedMeshRenderer>(c, f).sharedMaterials[0].name;
-        return $"{body.sharedMesh.name} body in {colour}, {M("observerEyes")}, {M("observerMouth")}, {string.Join(" ", c.observerHatParent.Cast<Transform>().Select(h => h.name))}";
+        return $"{body.sharedMesh.name} body in {colour}, {M("observerEyes")}, {M("observerMouth")} (lip sync {Get<PurrNet.Voice.LipSync.PurrLipSyncSprite>(c, "purrLipSyncSprite")._materialPreset?.name ?? "none"}), {string.Join(" ", c.observerHatParent.Cast<Transform>().Select(h => h.name))}";
     }
 
     static float waiting;

@@ -31,15 +31,18 @@ public static partial class Host
         audio.sounds = sounds;
         var music = Add<MusicManager>(m, "Music");
         var src = Add<AudioSource>(music.gameObject);
+        src.loop = true;
         Set(music, "musicAudioSource", src); Set(music, "defaultMusicVolume", .5f); Set(music, "fadeSpeed", 1f);
         Set(music, "minRandomTime", 30f); Set(music, "maxRandomTime", 90f);
         Set(music, "menuMusic", Clip("Menu Music", 120)); Set(music, "lobbyMusic", Clip("Lobby Music", 120));
         Set(music, "randomMusic", new[] { Clip("Battle Music 1", 150), Clip("Battle Music 2", 150) });
         var amb = Add<AmbienceManager>(m, "Ambience");
-        var ambs = new List<AmbienceManager.SceneAmbience> { new() { sceneName = "Lobby", audioClip = Clip("Lobby Ambience", 60) } };
+        var ambs = new List<AmbienceManager.SceneAmbience> { new() { sceneName = "Lobby", audioClip = Clip("Lobby Ambience", 60) },
+            new() { sceneName = "Main Menu" }, new() { sceneName = "Training Area" } };
         foreach (var map in mapDatabase ? mapDatabase.maps : new string[0])
             ambs.Add(new() { sceneName = map, audioClip = Clip(map + " Ambience", 60) });
         Set(amb, "sceneAmbiences", ambs.ToArray()); Set(amb, "ambienceSource", Add<AudioSource>(amb.gameObject));
+        amb.GetComponent<AudioSource>().loop = true;
 
         var l = Canvas(null, "Loading Screen");
         var ls = l.gameObject.AddComponent<LoadingScreen>();
@@ -95,6 +98,10 @@ public static partial class Host
         var mics = Add<TMP_Dropdown>(audio, "Microphone");
         On(mics, ao, nameof(AudioOptions.SetMicrophone));
         Set(ao, "pushToTalkDropdown", ptt); Set(ao, "microphonesDropdown", mics);
+        // The audio page wakes with its scene or player, as a page held active and hidden at Start would: saved settings apply from the start.
+        var hide = audio.transform.root.gameObject.AddComponent<HideAtStart>();
+        for (var t = audio.transform; t; t = t.parent)
+            if (!t.gameObject.activeSelf) { hide.objects.Add(t.gameObject); t.gameObject.SetActive(true); }
 
         var controls = Tab(parent, "Controls");
         var co = controls.AddComponent<ControlsOptions>();

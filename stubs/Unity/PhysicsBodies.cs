@@ -14,12 +14,15 @@ namespace UnityEngine
     {
         public Vector3 velocity;
         public float mass = 1;
-        public bool useGravity = true, isKinematic;
+        public bool useGravity = true;
+        [SerializeField] bool kinematic;
         public RigidbodyInterpolation interpolation;
         internal float rub;
         public Rigidbody() => Physics.registry.Add(this);
 
         public Vector3 linearVelocity { get => velocity; set => velocity = value; }
+        // As the engine's: a body made kinematic stops.
+        public bool isKinematic { get => kinematic; set { kinematic = value; if (value) velocity = Vector3.zero; } }
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
 

@@ -152,11 +152,11 @@ public class MenuAndSocialTests : IDisposable
         AudioOptions.UsePushToTalk = false;
         Host.Start("Main Menu");
         Host.Run(.1f);
+        Assert.True(AudioOptions.UsePushToTalk); // in force before any options page is opened
         Assert.True(Host.Click("Tabs/Settings"));
         Assert.True(Host.Click("Settings/Tabs/Audio"));
         Assert.Equal(10, Find("Audio/Music").GetComponent<Slider>().value);
         Assert.Equal("Mic B", Find("Audio/Microphone").GetComponent<TMP_Dropdown>().options[Find("Audio/Microphone").GetComponent<TMP_Dropdown>().value].text);
-        Assert.True(AudioOptions.UsePushToTalk);
         Assert.True(Host.Click("Settings/Tabs/Graphics"));
         Assert.Equal(90, Find("Graphics/FOV").GetComponent<Slider>().value);
         Assert.Equal(1, Find("Graphics/Camera Bobbing").GetComponent<Slider>().value);
@@ -281,6 +281,9 @@ public class MenuAndSocialTests : IDisposable
         Host.Run(3f);
         Assert.Equal(0, music.volume);
         Assert.Equal(map + " Ambience", ambience.clip.name);
+        SceneManager.LoadSceneAsync("Main Menu");
+        Host.Run(3f);
+        Assert.False(ambience.isPlaying);
     }
 
     [Fact]
