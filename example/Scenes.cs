@@ -41,8 +41,9 @@ public static partial class Host
             new() { sceneName = "Main Menu" }, new() { sceneName = "Training Area" } };
         foreach (var map in mapDatabase ? mapDatabase.maps : new string[0])
             ambs.Add(new() { sceneName = map, audioClip = Clip(map + " Ambience", 60) });
-        Set(amb, "sceneAmbiences", ambs.ToArray()); Set(amb, "ambienceSource", Add<AudioSource>(amb.gameObject));
-        amb.GetComponent<AudioSource>().loop = true;
+        var ambSrc = Add<AudioSource>(amb.gameObject);
+        ambSrc.loop = true;
+        Set(amb, "sceneAmbiences", ambs.ToArray()); Set(amb, "ambienceSource", ambSrc);
 
         var l = Canvas(null, "Loading Screen");
         var ls = l.gameObject.AddComponent<LoadingScreen>();
