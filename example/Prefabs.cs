@@ -169,7 +169,8 @@ public static partial class Host
         var (len, wid, speed) = id switch { "Sword" => (1.5f, .2f, 1f), "Axe" => (.8f, .45f, .8f), "Double Axe" => (.8f, .7f, .7f), _ => (2f, .14f, 1.1f) };
         var mesh = BladeMesh(len, wid, .05f, 8);
         var g = NewPrefab(id);
-        Add<MeshCollider>(g).sharedMesh = mesh;
+        var collider = Add<MeshCollider>(g);
+        collider.sharedMesh = mesh; collider.convex = true;
         var item = Item(g, id, mesh);
         var renderer = item.actualVisuals.GetComponent<MeshRenderer>();
         Add<SwordHeat>(g); Add<SwordHandleHandler>(g); Add<SwordEnchantments>(g);

@@ -312,7 +312,7 @@ public class PlayerHealth : PredictedIdentity<PlayerHealth.Input, PlayerHealth.S
     {
         killedPlayer = false;
 
-        if (damageCooldown.isTimerRunning)
+        if (damageCooldown.isTimerRunning && !ignoreInvulnerability)
         {
             return false;
         }

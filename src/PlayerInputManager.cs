@@ -173,6 +173,8 @@ public class PlayerInputManager : MonoBehaviour
         yawAction.Disable();
         rightClickAction.Disable();
         leftClickAction.Disable();
+        sprintAction.Disable();
+        crouchAction.Disable();
         interactAction.Disable();
         throwAction.Disable();
         inventory1Action.Disable();

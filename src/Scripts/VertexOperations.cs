@@ -62,7 +62,8 @@ public class VertexOperations {
             }
 
             // Average the result
-            smoothedVertex /= count;
+            if (count > 0)
+                smoothedVertex /= count;
         }
 
         return smoothedVertex;
@@ -88,7 +89,7 @@ public class VertexOperations {
         }
 
         // Multiple by 0.02 to keep values within a reasonable range. 
-        return 0.02f * (normalAverage / count);
+        return count == 0 ? 0 : 0.02f * (normalAverage / count);
     }
 
     /// <summary>

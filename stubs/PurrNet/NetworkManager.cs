@@ -119,8 +119,6 @@ namespace PurrNet
             return module != null;
         }
 
-        public void SendToServer<T>(T data, Channel channel = Channel.ReliableOrdered) => Deliver(false, serverConn, data);
-
         public void StartHost()
         {
             hosting = true;

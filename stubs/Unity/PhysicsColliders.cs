@@ -106,13 +106,15 @@ namespace UnityEngine
         internal override bool Get(out Shape s) => Round(center, radius, height, direction, out s);
     }
 
+    // A concave one (convex false) on a body the physics step moves is not supported, as in Unity: it takes no part in physics.
     public class MeshCollider : Collider
     {
         public Mesh sharedMesh;
+        public bool convex;
         internal override bool Get(out Shape s)
         {
             s = default;
-            return sharedMesh != null && Box(sharedMesh.bounds.center, sharedMesh.bounds.size, out s);
+            return sharedMesh != null && (convex || attachedRigidbody is not { isKinematic: false }) && Box(sharedMesh.bounds.center, sharedMesh.bounds.size, out s);
         }
     }
 }

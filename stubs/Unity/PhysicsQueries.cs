@@ -44,8 +44,8 @@ namespace UnityEngine
             return l;
         }
 
-        // Every collider hit by a sphere of radius R (0: a ray) swept from o along dir, nearest first.
-        static List<RaycastHit> Sweep(Vector3 o, Vector3 dir, float R, float max, int mask)
+        // Every collider hit by a sphere of radius R (0: a ray) swept from o along dir, nearest first (unsorted: in the colliders' order).
+        static List<RaycastHit> Sweep(Vector3 o, Vector3 dir, float R, float max, int mask, bool sorted = true)
         {
             var hits = new List<RaycastHit>();
             var d = dir.normalized;
@@ -69,7 +69,7 @@ namespace UnityEngine
                     t += dist;
                 }
             }
-            hits.Sort((x, y) => x.distance.CompareTo(y.distance));
+            if (sorted) hits.Sort((x, y) => x.distance.CompareTo(y.distance));
             return hits;
         }
 
@@ -84,9 +84,10 @@ namespace UnityEngine
 
         public static bool Linecast(Vector3 start, Vector3 end, int layerMask) => Sweep(start, end - start, 0, (end - start).magnitude, layerMask).Count > 0;
 
+        // As PhysX does, the hits come in no set order.
         public static int RaycastNonAlloc(Vector3 origin, Vector3 direction, RaycastHit[] results, float maxDistance, int layerMask)
         {
-            var h = Sweep(origin, direction, 0, maxDistance, layerMask);
+            var h = Sweep(origin, direction, 0, maxDistance, layerMask, false);
             int n = Math.Min(h.Count, results.Length);
             h.CopyTo(0, results, 0, n);
             return n;

@@ -1,5 +1,5 @@
 // Stand-in for TextMesh Pro: text, input field and dropdown components that keep what the game sets; nothing is drawn.
-// Host entry points: TMP_Text.text; TMP_InputField.text and isFocused (set by ActivateInputField);
+// Host entry points: TMP_Text.text; TMP_InputField.text and isFocused (set by ActivateInputField on an active field);
 //   TMP_Dropdown.value (fires onValueChanged) and options.
 using System.Collections.Generic;
 using UnityEngine;
@@ -19,7 +19,8 @@ namespace TMPro
     {
         public string text { get; set; } = "";
         public bool isFocused { get; private set; }
-        public void ActivateInputField() => isFocused = true;
+        // A field whose own object is inactive ignores it (its parents are not asked: a joined instance's HUD is hidden on the shared screen).
+        public void ActivateInputField() { if (gameObject.activeSelf && enabled) isFocused = true; }
         public void DeactivateInputField(bool clearSelection = false)
         {
             isFocused = false;

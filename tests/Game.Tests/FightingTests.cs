@@ -85,6 +85,22 @@ public class FightingTests
         float yaw = cam.eulerAngles.y;
         Host.Look(100, 0); Host.Frame();
         Assert.Equal(yaw + 30, cam.eulerAngles.y, 1);
+
+        // on a floor with a steep surface (made first) under it within the ground ray's reach: grounded on the floor, it jumps
+        foreach (var (pos, size, angle) in new[] { (new Vector3(-15, 28.6f, -15), new Vector3(1, .1f, 1), 70f), (new Vector3(-15, 29.75f, -15), new Vector3(4, .5f, 4), 0f) })
+        {
+            var g = new GameObject("Ground") { layer = LayerMask.NameToLayer("Ground") };
+            g.AddComponent<BoxCollider>().size = size;
+            g.transform.position = pos;
+            g.transform.rotation = Quaternion.Euler(angle, 0, 0);
+        }
+        p.transform.position = new Vector3(-15, 31.1f, -15);
+        p.GetComponent<Rigidbody>().velocity = Vector3.zero;
+        Host.Run(.5f);
+        y = top = p.transform.position.y;
+        Host.Key("space", true, true);
+        for (int i = 0; i < 30; i++) { Host.Frame(); top = Mathf.Max(top, p.transform.position.y); }
+        Assert.True(top > y + .5f);
     }
 
     [Theory]
@@ -172,6 +188,15 @@ public class FightingTests
         p.transform.position = new Vector3(0, 8, 0);
         Host.Run(1f);
         Assert.True(p);
+        Assert.Equal(100, Hp(p));
+
+        // damaged just before (the 0.1 s damage cooldown running), the death trigger still kills
+        p.transform.position = new Vector3(0, 21, 0);
+        p.GetComponent<Rigidbody>().velocity = Vector3.zero;
+        Host.Run(.5f);
+        p.PlayerHealth.TakeDamage(5, out _);
+        p.transform.position = new Vector3(0, 6, 0);
+        Host.Run(.3f);
         Assert.Equal(100, Hp(p));
     }
 

@@ -103,6 +103,16 @@ public class ForgingTests
         }
         float tossed = Throw(ores[0], .05f), thrown = Throw(ores[1], 1.5f);
         Assert.True(tossed > 1 && thrown > 2.5f * tossed, $"{tossed} {thrown}");
+
+        // a blade let go lands on the floor, and is picked up from there
+        var blade = Blade(P);
+        Host.Run(.5f);
+        Host.Key("q", true); Host.Run(.05f); Host.Key("q", false); Host.Run(1.5f);
+        Assert.Null(blade.interactableItem.owner);
+        Assert.InRange(blade.transform.position.y, 19.9f, 20.5f);
+        Face(P, blade.transform.position, P.transform.position, 1.2f, 0);
+        Tap("e", .5f);
+        Assert.Equal(P.owner, blade.interactableItem.owner);
     }
 
     [Fact]
@@ -301,6 +311,8 @@ public class ForgingTests
         Assert.True(damage > 0);
         Assert.Equal(4, p.Whetstone.currentState.GrindCount);
         Assert.All(s.swordMesh.vertexColors.Where(c => c.g > 0), c => Assert.True(c.g == 1 && c.b == 1 && c.r == 1));
+        // a vertex no triangle uses has no sharpness
+        Assert.Equal(0, VertexOperations.GetVertexSharpness(0, new() { [0] = new() }, new[] { Vector3.up }));
     }
 
     [Fact]
@@ -381,6 +393,17 @@ public class ForgingTests
         var title = Host.Get<TMP_Text>(t, "tutorialTitle");
         t.ResetTutorial();
         void Step(string expected) { Host.Run(.1f); Assert.Equal(expected, title.text); }
+        // from Sharpen on: after Fight! the tutorial completes and hides
+        void Finish()
+        {
+            p.Whetstone.currentState.GrindCount = 4;
+            Step("Handle");
+            t.RegisterHandle();
+            Step("Fight!");
+            Host.Run(5.5f);
+            Assert.Equal(1, PlayerPrefs.GetInt("FIRST_WEAPON", 0));
+            Assert.False(Host.Get<GameObject>(t, "tutorialGameObject").activeSelf);
+        }
         Step("Find Ore");
         One<InteractableOre>().GetComponent<InteractableItem>().PickUp(Id(p));
         Step("Smelt");
@@ -390,13 +413,7 @@ public class ForgingTests
         Step("Quench");
         t.RegisterQuench();
         Step("Sharpen");
-        p.Whetstone.currentState.GrindCount = 4;
-        Step("Handle");
-        t.RegisterHandle();
-        Step("Fight!");
-        Host.Run(5.5f);
-        Assert.Equal(1, PlayerPrefs.GetInt("FIRST_WEAPON", 0));
-        Assert.False(Host.Get<GameObject>(t, "tutorialGameObject").activeSelf);
+        Finish();
         t.ResetTutorial();
         Assert.Equal(0, PlayerPrefs.GetInt("FIRST_WEAPON", 0));
         Step("Find Ore");
@@ -407,5 +424,6 @@ public class ForgingTests
         Step("Forge");
         t.RegisterQuench();
         Step("Sharpen");
+        Finish();
     }
 }

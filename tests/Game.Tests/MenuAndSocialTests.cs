@@ -71,11 +71,16 @@ public class MenuAndSocialTests : IDisposable
         Host.Run(1.5f);
         Assert.Equal("****, you DAMNED **** mist", Host.Get<TMP_Text>(chat, "typedText").text);
 
-        // the client's message, typed on its own keyboard, appears over its head
+        // the client's message, typed on its own keyboard, appears over its head; chat opened and closed empty sends nothing
         var other = Other().GetComponent<PlayerChatManager>();
+        var bubble = Host.Get<TMP_Text>(other, "messagePopUp");
+        Host.Command("as 2 tap enter");
+        Host.Run(.2f);
+        Host.Command("as 2 tap enter");
+        Host.Run(.5f);
+        Assert.False(bubble.transform.parent.gameObject.activeInHierarchy);
         Host.Command("as 2 type crap!");
         Host.Run(1.5f);
-        var bubble = Host.Get<TMP_Text>(other, "messagePopUp");
         Assert.True(bubble.transform.parent.gameObject.activeInHierarchy);
         Assert.Equal("****!", bubble.text);
     }
@@ -160,6 +165,15 @@ public class MenuAndSocialTests : IDisposable
         Assert.True(Host.Click("Settings/Tabs/Graphics"));
         Assert.Equal(90, Find("Graphics/FOV").GetComponent<Slider>().value);
         Assert.Equal(1, Find("Graphics/Camera Bobbing").GetComponent<Slider>().value);
+
+        // with no microphone plugged in, the audio page still sets up push to talk
+        AudioDevices.SetDevices();
+        Host.Start("Main Menu");
+        Host.Run(.1f);
+        Assert.True(Host.Click("Tabs/Settings"));
+        Assert.True(Host.Click("Settings/Tabs/Audio"));
+        Assert.True(Host.Slide("Audio/Push To Talk", 0));
+        Assert.False(AudioOptions.UsePushToTalk);
     }
 
     [Theory]
@@ -267,6 +281,9 @@ public class MenuAndSocialTests : IDisposable
         AudioManager.instance.Play("Item Thud", place);
         Assert.Equal(2, place.GetComponentsInChildren<AudioSource>().Length);
         Host.Run(.3f);
+        Assert.False(AudioManager.instance.IsPlaying("Item Thud"));
+        AudioManager.instance.Play("Item Thud", place);
+        AudioManager.instance.Stop("Item Thud");
         Assert.False(AudioManager.instance.IsPlaying("Item Thud"));
 
         SceneManager.LoadSceneAsync("Lobby");

@@ -2,13 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-[CreateAssetMenu(fileName = "MapDatabase", menuName = "Bladesmiths/Maps Database")]
-public class MapDatabase : ScriptableObject
-{
-    [PurrNet.PurrScene, SerializeField]
-    public string[] maps;
-}
-
 public class MapPool : MonoBehaviour
 {
     private static MapPool _instance;

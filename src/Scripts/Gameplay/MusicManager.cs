@@ -41,6 +41,7 @@ public class MusicManager : MonoBehaviour
         if (instance != null)
         {
             PurrNet.UnityProxy.Destroy(gameObject);
+            return;
         }
         instance = this;
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using PurrNet.Voice;
 using TMPro;
 using UnityEngine;
@@ -70,7 +71,7 @@ public class AudioOptions : MonoBehaviour
     
     private void InitializeMicrophoneDropdown()
     {
-        var firstMic = AudioDevices.devices[0];
+        var firstMic = AudioDevices.devices.FirstOrDefault();
         if (PlayerPrefs.HasKey("Microphone"))
         {
             string micDeviceName = PlayerPrefs.GetString("Microphone");

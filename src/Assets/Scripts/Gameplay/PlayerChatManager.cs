@@ -46,9 +46,9 @@ public class PlayerChatManager : NetworkBehaviour
     {
         playerInputManager.SecondaryToggleInput(false);
         
+        inputField.gameObject.SetActive(true);
         inputField.ActivateInputField();
         inputField.Select();
-        inputField.gameObject.SetActive(true);
         
         LayoutRebuilder.ForceRebuildLayoutImmediate(inputField.transform.parent.GetComponent<RectTransform>());
         
@@ -77,12 +77,10 @@ public class PlayerChatManager : NetworkBehaviour
             message = inputField.text
         };
         
-        if(chatMessage.message != string.Empty && chatMessage.message != "")
-            InstanceHandler.NetworkManager.SendToServer(chatMessage, Channel.ReliableOrdered);
-        
         DisableTyping();
         AudioManager.instance.Play("Button Click", inputField.transform.parent);
-        ServerSendMessage(chatMessage);
+        if(chatMessage.message != string.Empty && chatMessage.message != "")
+            ServerSendMessage(chatMessage);
     }
     
     [ServerRpc(requireOwnership:true, RunLocally = true)]

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 public class PlayerGroundedCheck : MonoBehaviour
@@ -11,6 +12,7 @@ public class PlayerGroundedCheck : MonoBehaviour
     private RaycastHit[] isGroundedHitBuffer = new RaycastHit[10];
     private RaycastHit[] steepSlopeHitBuffer = new RaycastHit[10];
     private RaycastHit[] slopeHitBuffer = new RaycastHit[10];
+    private static readonly IComparer<RaycastHit> nearestHitFirst = Comparer<RaycastHit>.Create((a, b) => a.distance.CompareTo(b.distance));
     
     [HideInInspector] public Vector3 slopeNormal;
     [HideInInspector] public Vector3 groundPoint;
@@ -31,6 +33,7 @@ public class PlayerGroundedCheck : MonoBehaviour
         var grounded = Physics.CheckSphere(playerRigidbody.position + Vector3.down * downOffset + Vector3.up * feetRadius, feetRadius, groundLayers);
         
         var numHits = Physics.RaycastNonAlloc(playerRigidbody.position, Vector3.down, isGroundedHitBuffer, 3, groundLayers);
+        System.Array.Sort(isGroundedHitBuffer, 0, numHits, nearestHitFirst);
         if (numHits > 0)
         {
             var dot = Vector3.Dot(Vector3.up, isGroundedHitBuffer[0].normal) > 0.5f;
@@ -57,6 +60,7 @@ public class PlayerGroundedCheck : MonoBehaviour
     public bool IsOnSteepSlope()
     {
         var numHits = Physics.RaycastNonAlloc(playerRigidbody.position, Vector3.down, steepSlopeHitBuffer, 3, groundLayers);
+        System.Array.Sort(steepSlopeHitBuffer, 0, numHits, nearestHitFirst);
         if (numHits > 0)
         {
             var dot = Vector3.Dot(Vector3.up, steepSlopeHitBuffer[0].normal) > 0.5f;
@@ -70,6 +74,7 @@ public class PlayerGroundedCheck : MonoBehaviour
     public bool IsOnSlope(bool isGrounded)
     {
         var numHits = Physics.RaycastNonAlloc(playerRigidbody.position, Vector3.down, slopeHitBuffer, 3, groundLayers);
+        System.Array.Sort(slopeHitBuffer, 0, numHits, nearestHitFirst);
         if (isGrounded && numHits > 0)
         {
             slopeNormal = slopeHitBuffer[0].normal;

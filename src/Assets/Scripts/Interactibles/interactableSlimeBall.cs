@@ -72,8 +72,12 @@ public class interactableSlimeBall : PredictedIdentity<interactableSlimeBall.Sta
             if (predictedRigidbody.linearVelocity.magnitude > 2.5f)
             {
                 enemyHealth.StartSlime();
-                AudioManager.instance.Play("Damage", other.transform);
-                UnityProxy.Destroy(UnityProxy.Instantiate(splat, transform.position, Quaternion.identity), 2.0f);
+                if (this.CanAnimate())
+                {
+                    AudioManager.instance.Play("Damage", other.transform);
+                    UnityProxy.Destroy(UnityProxy.Instantiate(splat, transform.position, Quaternion.identity), 2.0f);
+                }
+
                 predictionManager.hierarchy.Delete(gameObject);
             }
         }

@@ -119,11 +119,12 @@ public class AudioManager : MonoBehaviour
                 return;
             }
 
-            if (sound.sources[sound.sourceToPlay] == null)
+            int lastPlayed = (sound.sourceToPlay + sound.sources.Length - 1) % sound.sources.Length;
+            if (sound.sources[lastPlayed] == null)
             {
                 return;
             }
-            sound.sources[sound.sourceToPlay].Stop();
+            sound.sources[lastPlayed].Stop();
         }
         catch (Exception e)
         {
@@ -141,7 +142,7 @@ public class AudioManager : MonoBehaviour
 
         foreach (AudioSource source in sound.sources)
         {
-            if (source.isPlaying)
+            if (source != null && source.isPlaying)
                 return true;
         }
 

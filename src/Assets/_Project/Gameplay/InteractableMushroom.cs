@@ -123,7 +123,7 @@ public class InteractableMushroom : PredictedIdentity<InteractableMushroom.Input
 
     protected override void UpdateInput(ref Input input)
     {
-        if (owner.HasValue)
+        if (owner.HasValue && PlayerManager.players.ContainsKey(owner.Value.id.value))
         {
             input.LeftClickStart |= PlayerManager.players[owner.Value.id.value].InputManager.leftClickStart;
         }

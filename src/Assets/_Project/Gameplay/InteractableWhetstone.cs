@@ -84,7 +84,7 @@ public class InteractableWhetstone : PredictedIdentity<InteractableWhetstone.Inp
 
         if (input.LeftClick || state.queueGrind)
         {
-            if (owner.HasValue)
+            if (hasPlayer)
             {
                 if (!grindTimer.isTimerRunning)
                 {

@@ -284,6 +284,7 @@ public class PlayerTutorialManager : PredictedIdentity<PlayerTutorialManager.Sta
         yield return new WaitForSeconds(5);
 
         tutorialCompleted = true;
+        finalTutorialCoroutine = null;
         PlayerPrefs.SetInt(tutorialCompletedAchievement, 1);
         SteamUserStats.SetAchievement(tutorialCompletedAchievement);
         SteamUserStats.StoreStats();

@@ -19,7 +19,7 @@ public class PlayerHudPopUps : MonoBehaviour
     
     private IEnumerator PopUp()
     {
-        while (popUp.transform.localScale.magnitude < 0.95f)
+        while (popUp.transform.localScale.x < 0.95f)
         {
             popUp.transform.localScale = Vector3.Lerp(popUp.transform.localScale, Vector3.one, popUpEaseIn * Time.deltaTime);
             canvasGroup.alpha = popUp.transform.localScale.x;

@@ -22,7 +22,7 @@ public class PlayerVoiceSupport : NetworkIdentity
     protected override void OnSpawned()
     {
         base.OnSpawned();
-        enabled = isOwner;
+        enabled = isOwner && inputManager && voicePlayer;
     }
 
     private void Update()

@@ -18,7 +18,8 @@ public class LoadSceneFromUI : MonoBehaviour
         {
             LoadingScreen.StartLoading(_loadingMessage);
             await Task.Delay(250);
-            SceneManager.LoadSceneAsync(_sceneName);
+            if (SceneManager.LoadSceneAsync(_sceneName) == null)
+                throw new ArgumentException("Scene " + _sceneName + " is not in the build");
         }
         catch (Exception e)
         {

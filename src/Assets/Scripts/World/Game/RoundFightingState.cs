@@ -91,9 +91,6 @@ public class RoundRunningState : PredictedStateNode<RoundRunningState.RunningSta
 
     protected override void StateSimulate(ref RunningState state, float delta)
     {
-        if (DebugTools.instance.DontEndGame)
-            return;
-
         for (int i = 0; i < currentState.pendingSpawns.Count; i++)
         {
             PendingSpawns spawn = currentState.pendingSpawns[i];
@@ -109,6 +106,9 @@ public class RoundRunningState : PredictedStateNode<RoundRunningState.RunningSta
                 currentState.pendingSpawns[i] = spawn;
             }
         }
+
+        if (DebugTools.instance.DontEndGame)
+            return;
 
         if (IsOnlyOnePlayerLeft())
         {

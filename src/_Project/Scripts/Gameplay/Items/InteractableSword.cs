@@ -125,7 +125,7 @@ public class InteractableSword : PredictedIdentity<InteractableSword.Input, Inte
                     SteamUserStats.StoreStats();
                 }
                 
-                predictedRigidbody.AddForce((other.transform.position - transform.position).normalized * knockback * 7f, ForceMode.VelocityChange);
+                predictedRigidbody.AddForce((transform.position - other.transform.position).normalized * knockback * 7f, ForceMode.VelocityChange);
             }
         }
         if (other.TryGetComponent(out TrainingDummy dummy))
@@ -432,12 +432,15 @@ public class InteractableSword : PredictedIdentity<InteractableSword.Input, Inte
             }
         }
 
-        target.TakeDamage((int)swordStats.currentState.damage, GetKnockback(), transform.position, currentState.latestOwner.Value);
+        target.TakeDamage((int)swordStats.currentState.damage, GetKnockback(), transform.position, currentState.latestOwner ?? ulong.MaxValue);
 
-        var damagePopUp = UnityProxy.Instantiate(damagePopUpPrefab, target.transform.position + Vector3.up * 1.5f, Quaternion.identity);
-        damagePopUp.GetComponent<DamagePopUp>().SetDamageText((int)swordStats.currentState.damage);
+        if (this.CanAnimate())
+        {
+            var damagePopUp = UnityProxy.Instantiate(damagePopUpPrefab, target.transform.position + Vector3.up * 1.5f, Quaternion.identity);
+            damagePopUp.GetComponent<DamagePopUp>().SetDamageText((int)swordStats.currentState.damage);
+        }
         
-        if (swordStats.currentState.damage >= 0.5f)
+        if (swordStats.currentState.damage >= 0.5f && this.CanAnimate())
         {
             var partObj = UnityProxy.Instantiate(damageParticles, target.transform.position + Vector3.up * 1.5f, Quaternion.identity);
             partObj.transform.parent = target.transform;

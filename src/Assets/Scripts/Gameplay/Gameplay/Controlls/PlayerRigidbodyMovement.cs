@@ -503,6 +503,7 @@ public class PlayerRigidbodyMovement : PredictedIdentity<PlayerRigidbodyMovement
         {
             currentSpeed = 0f,
             jumpCooldown = 0f,
+            attackMoveSpeedMultiplier = 1f,
         };
     }
 

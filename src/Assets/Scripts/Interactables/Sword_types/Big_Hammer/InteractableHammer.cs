@@ -143,7 +143,7 @@ public class InteractableHammer : PredictedIdentity<InteractableHammer.Input, In
         
         if(playerIsActive) player.Visuals.MarkTickAsNeedsHandAnimation();
 
-        if (!state.ChargingHammer && input.LeftClickStart && owner != null)
+        if (!state.ChargingHammer && input.LeftClickStart && playerIsActive)
         {
             if (hammerTimer.isTimerRunning)
             {
@@ -254,7 +254,7 @@ public class InteractableHammer : PredictedIdentity<InteractableHammer.Input, In
                             }
                             else if (playerMovement.isOwner)
                             {
-                                var camMovement = PlayerManager.players[owner.Value.id.value].CameraMovement;
+                                var camMovement = PlayerManager.players[playerMovement.owner.Value.id.value].CameraMovement;
                                 camMovement.ShakeCamera(0.5f);
                             }
                             

@@ -421,9 +421,9 @@ public class InteractableItem : PredictedIdentity<InteractableItem.Input, Intera
             }
             
             // Station controls the item position
-            else if (viewState.stationID != null)
+            else if (currentState.stationID != null)
             {
-                InteractableStationReferences stationReferences = viewState.stationID.Value.GetIdentity(predictionManager).gameObject.GetComponent<InteractableStationReferences>();
+                InteractableStationReferences stationReferences = currentState.stationID.Value.GetIdentity(predictionManager).gameObject.GetComponent<InteractableStationReferences>();
                 predictedRigidbody.position = stationReferences.ItemSlot.position;
                 predictedRigidbody.rotation = stationReferences.ItemSlot.rotation;
             }

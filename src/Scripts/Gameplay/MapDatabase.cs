@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "MapDatabase", menuName = "Bladesmiths/Maps Database")]
+public class MapDatabase : ScriptableObject
+{
+    [PurrNet.PurrScene, SerializeField]
+    public string[] maps;
+}
