@@ -536,7 +536,7 @@ public class InteractableItem : PredictedIdentity<InteractableItem.Input, Intera
 
     protected override void UpdateInput(ref Input input)
     {
-        if (owner != null)
+        if (owner != null && PlayerManager.players.ContainsKey(owner.Value.id.value))
         {
             input.ThrowStart |= PlayerManager.players[owner.Value.id.value].InputManager.throwStart;
             input.ThrowStop |= PlayerManager.players[owner.Value.id.value].InputManager.throwStop;
