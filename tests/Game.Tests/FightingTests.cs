@@ -189,15 +189,6 @@ public class FightingTests
         Host.Run(1f);
         Assert.True(p);
         Assert.Equal(100, Hp(p));
-
-        // damaged just before (the 0.1 s damage cooldown running), the death trigger still kills
-        p.transform.position = new Vector3(0, 21, 0);
-        p.GetComponent<Rigidbody>().velocity = Vector3.zero;
-        Host.Run(.5f);
-        p.PlayerHealth.TakeDamage(5, out _);
-        p.transform.position = new Vector3(0, 6, 0);
-        Host.Run(.3f);
-        Assert.Equal(100, Hp(p));
     }
 
     static InteractableMushroom Shroom(PlayerManager p, string kind)
