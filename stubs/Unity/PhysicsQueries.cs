@@ -44,7 +44,7 @@ namespace UnityEngine
             return l;
         }
 
-        // Every collider hit by a sphere of radius R (0: a ray) swept from o along dir, nearest first (unsorted: in the colliders' order).
+        // Every collider hit by a sphere of radius R (0: a ray) swept from o along dir, nearest first, or in the colliders' order when not sorted.
         static List<RaycastHit> Sweep(Vector3 o, Vector3 dir, float R, float max, int mask, bool sorted = true)
         {
             var hits = new List<RaycastHit>();
