@@ -12,7 +12,7 @@ namespace PurrNet.Prediction
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class HasLocalInputAttribute : Attribute { public HasLocalInputAttribute(bool value = true) { } }
 
-    public struct StatelessHeSaid : IPredictedData<StatelessHeSaid> { public void Dispose() { } }
+    public struct StatelessState : IPredictedData<StatelessState> { public void Dispose() { } }
 
     public abstract partial class PredictedIdentity : MonoBehaviour
     {
@@ -154,12 +154,12 @@ namespace PurrNet.Prediction
         }
     }
 
-    public abstract class StatelessPredictedIdentity : PredictedIdentity<StatelessHeSaid>
+    public abstract class StatelessPredictedIdentity : PredictedIdentity<StatelessState>
     {
         protected virtual void Simulate(float delta) { }
         protected virtual void UpdateView() { }
-        protected override void Simulate(ref StatelessHeSaid state, float delta) => Simulate(delta);
-        protected override void UpdateView(StatelessHeSaid viewState, StatelessHeSaid? verified) => UpdateView();
+        protected override void Simulate(ref StatelessState state, float delta) => Simulate(delta);
+        protected override void UpdateView(StatelessState viewState, StatelessState? verified) => UpdateView();
     }
 
     // Counts down in simulated time after its identity's Simulate each tick; StopTimer never raises onTimerEnded.

@@ -40,7 +40,7 @@ public class SpectatingManager : StatelessPredictedIdentity
         return playerID == Instance.spectatingPlayer;
     }
 
-    protected override void UpdateView(StatelessHeSaid viewState, StatelessHeSaid? verified)
+    protected override void UpdateView(StatelessState viewState, StatelessState? verified)
     {
         var enable = predictionManager.localPlayer.HasValue && !PlayerManager.players.ContainsKey(predictionManager.localPlayer.Value.id.value) && machine.currentState.stateIndex == 2;
 
@@ -61,7 +61,7 @@ public class SpectatingManager : StatelessPredictedIdentity
         }
     }
 
-    protected override void Simulate(ref StatelessHeSaid state, float delta)
+    protected override void Simulate(ref StatelessState state, float delta)
     {
         var enable = predictionManager.localPlayer.HasValue && !PlayerManager.players.ContainsKey(predictionManager.localPlayer.Value.id.value) && machine.currentState.stateIndex == 2;
 

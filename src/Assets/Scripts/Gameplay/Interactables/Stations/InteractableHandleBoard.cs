@@ -24,7 +24,7 @@ public class InteractableHandleBoard : StatelessPredictedIdentity
             interactable.Interaction -= Interact;
     }
 
-    protected override void UpdateView(StatelessHeSaid viewState, StatelessHeSaid? verified)
+    protected override void UpdateView(StatelessState viewState, StatelessState? verified)
     {
         if (localPlayer.HasValue)
         {
