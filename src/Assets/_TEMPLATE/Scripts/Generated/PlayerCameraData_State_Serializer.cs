@@ -7,10 +7,6 @@ using PurrNet.Packing;
 using PurrNet.Logging;
 using PurrNet;
 using UnityEngine.Scripting;
-#pragma warning disable CS0169
-#pragma warning disable CS0168
-#pragma warning disable CS0162
-#pragma warning disable CS0219
 namespace PurrNet.CodeGen.Serializers
 {
 [GeneratedByIL]
