@@ -44,10 +44,10 @@ public static class GameManager_State_Serializer
     [RegisterPackers(-1)]
     internal static void Register_Type_Generated_PurrNet()
     {
-        Packer<global::GameManager.State>.RegisterWriter(new WriteFunc<global::GameManager.State>(Write));
-        DeltaPacker<global::GameManager.State>.RegisterWriter(new DeltaWriteFunc<global::GameManager.State>(WriteDelta));
-        Packer<global::GameManager.State>.RegisterReader(new ReadFunc<global::GameManager.State>(Read));
-        DeltaPacker<global::GameManager.State>.RegisterReader(new DeltaReadFunc<global::GameManager.State>(ReadDelta));
+        Packer<global::GameManager.State>.RegisterWriter(Write);
+        DeltaPacker<global::GameManager.State>.RegisterWriter(WriteDelta);
+        Packer<global::GameManager.State>.RegisterReader(Read);
+        DeltaPacker<global::GameManager.State>.RegisterReader(ReadDelta);
         PurrEquality.Override<global::GameManager.State>();
     }
 }

@@ -63,10 +63,10 @@ public static partial class PlayerCameraData_Input_Serializer
     [RegisterPackers(-1)]
     internal static void Register_Type_Generated_PurrNet()
     {
-        Packer<global::PlayerCameraData.Input>.RegisterWriter(new WriteFunc<global::PlayerCameraData.Input>(Write));
-        DeltaPacker<global::PlayerCameraData.Input>.RegisterWriter(new DeltaWriteFunc<global::PlayerCameraData.Input>(WriteDelta));
-        Packer<global::PlayerCameraData.Input>.RegisterReader(new ReadFunc<global::PlayerCameraData.Input>(Read));
-        DeltaPacker<global::PlayerCameraData.Input>.RegisterReader(new DeltaReadFunc<global::PlayerCameraData.Input>(ReadDelta));
+        Packer<global::PlayerCameraData.Input>.RegisterWriter(Write);
+        DeltaPacker<global::PlayerCameraData.Input>.RegisterWriter(WriteDelta);
+        Packer<global::PlayerCameraData.Input>.RegisterReader(Read);
+        DeltaPacker<global::PlayerCameraData.Input>.RegisterReader(ReadDelta);
         PurrEquality.Override<global::PlayerCameraData.Input>();
     }
 }

@@ -63,10 +63,10 @@ public static partial class PlayerCameraData_State_Serializer
     [RegisterPackers(-1)]
     internal static void Register_Type_Generated_PurrNet()
     {
-        Packer<global::PlayerCameraData.State>.RegisterWriter(new WriteFunc<global::PlayerCameraData.State>(Write));
-        DeltaPacker<global::PlayerCameraData.State>.RegisterWriter(new DeltaWriteFunc<global::PlayerCameraData.State>(WriteDelta));
-        Packer<global::PlayerCameraData.State>.RegisterReader(new ReadFunc<global::PlayerCameraData.State>(Read));
-        DeltaPacker<global::PlayerCameraData.State>.RegisterReader(new DeltaReadFunc<global::PlayerCameraData.State>(ReadDelta));
+        Packer<global::PlayerCameraData.State>.RegisterWriter(Write);
+        DeltaPacker<global::PlayerCameraData.State>.RegisterWriter(WriteDelta);
+        Packer<global::PlayerCameraData.State>.RegisterReader(Read);
+        DeltaPacker<global::PlayerCameraData.State>.RegisterReader(ReadDelta);
         PurrEquality.Override<global::PlayerCameraData.State>();
     }
 }

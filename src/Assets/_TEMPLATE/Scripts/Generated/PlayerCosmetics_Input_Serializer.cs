@@ -76,10 +76,10 @@ public static class PlayerCosmetics_Input_Serializer
     [RegisterPackers(-1)]
     internal static void Register_Type_Generated_PurrNet()
     {
-        Packer<global::PlayerCosmetics.Input>.RegisterWriter(new WriteFunc<global::PlayerCosmetics.Input>(Write));
-        DeltaPacker<global::PlayerCosmetics.Input>.RegisterWriter(new DeltaWriteFunc<global::PlayerCosmetics.Input>(WriteDelta));
-        Packer<global::PlayerCosmetics.Input>.RegisterReader(new ReadFunc<global::PlayerCosmetics.Input>(Read));
-        DeltaPacker<global::PlayerCosmetics.Input>.RegisterReader(new DeltaReadFunc<global::PlayerCosmetics.Input>(ReadDelta));
+        Packer<global::PlayerCosmetics.Input>.RegisterWriter(Write);
+        DeltaPacker<global::PlayerCosmetics.Input>.RegisterWriter(WriteDelta);
+        Packer<global::PlayerCosmetics.Input>.RegisterReader(Read);
+        DeltaPacker<global::PlayerCosmetics.Input>.RegisterReader(ReadDelta);
         PurrEquality.Override<global::PlayerCosmetics.Input>();
     }
 }

@@ -60,10 +60,10 @@ public static class PlayerHealth_Input_Serializer
     [RegisterPackers(-1)]
     internal static void Register_Type_Generated_PurrNet()
     {
-        Packer<global::PlayerHealth.Input>.RegisterWriter(new WriteFunc<global::PlayerHealth.Input>(Write));
-        DeltaPacker<global::PlayerHealth.Input>.RegisterWriter(new DeltaWriteFunc<global::PlayerHealth.Input>(WriteDelta));
-        Packer<global::PlayerHealth.Input>.RegisterReader(new ReadFunc<global::PlayerHealth.Input>(Read));
-        DeltaPacker<global::PlayerHealth.Input>.RegisterReader(new DeltaReadFunc<global::PlayerHealth.Input>(ReadDelta));
+        Packer<global::PlayerHealth.Input>.RegisterWriter(Write);
+        DeltaPacker<global::PlayerHealth.Input>.RegisterWriter(WriteDelta);
+        Packer<global::PlayerHealth.Input>.RegisterReader(Read);
+        DeltaPacker<global::PlayerHealth.Input>.RegisterReader(ReadDelta);
         PurrEquality.Override<global::PlayerHealth.Input>();
     }
 }

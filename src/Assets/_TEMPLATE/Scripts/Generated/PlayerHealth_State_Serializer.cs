@@ -59,10 +59,10 @@ public static partial class PlayerHealth_State_Serializer
     [RegisterPackers(-1)]
     internal static void Register_Type_Generated_PurrNet()
     {
-        Packer<global::PlayerHealth.State>.RegisterWriter(new WriteFunc<global::PlayerHealth.State>(Write));
-        DeltaPacker<global::PlayerHealth.State>.RegisterWriter(new DeltaWriteFunc<global::PlayerHealth.State>(WriteDelta));
-        Packer<global::PlayerHealth.State>.RegisterReader(new ReadFunc<global::PlayerHealth.State>(Read));
-        DeltaPacker<global::PlayerHealth.State>.RegisterReader(new DeltaReadFunc<global::PlayerHealth.State>(ReadDelta));
+        Packer<global::PlayerHealth.State>.RegisterWriter(Write);
+        DeltaPacker<global::PlayerHealth.State>.RegisterWriter(WriteDelta);
+        Packer<global::PlayerHealth.State>.RegisterReader(Read);
+        DeltaPacker<global::PlayerHealth.State>.RegisterReader(ReadDelta);
         PurrEquality.Override<global::PlayerHealth.State>();
     }
 }

@@ -60,10 +60,10 @@ public static class PlayerInteractManager_Input_Serializer
     [RegisterPackers(-1)]
     internal static void Register_Type_Generated_PurrNet()
     {
-        Packer<global::PlayerInteractManager.Input>.RegisterWriter(new WriteFunc<global::PlayerInteractManager.Input>(Write));
-        DeltaPacker<global::PlayerInteractManager.Input>.RegisterWriter(new DeltaWriteFunc<global::PlayerInteractManager.Input>(WriteDelta));
-        Packer<global::PlayerInteractManager.Input>.RegisterReader(new ReadFunc<global::PlayerInteractManager.Input>(Read));
-        DeltaPacker<global::PlayerInteractManager.Input>.RegisterReader(new DeltaReadFunc<global::PlayerInteractManager.Input>(ReadDelta));
+        Packer<global::PlayerInteractManager.Input>.RegisterWriter(Write);
+        DeltaPacker<global::PlayerInteractManager.Input>.RegisterWriter(WriteDelta);
+        Packer<global::PlayerInteractManager.Input>.RegisterReader(Read);
+        DeltaPacker<global::PlayerInteractManager.Input>.RegisterReader(ReadDelta);
         PurrEquality.Override<global::PlayerInteractManager.Input>();
     }
 }

@@ -63,10 +63,10 @@ public static partial class PlayerInteractManager_State_Serializer
     [RegisterPackers(-1)]
     internal static void Register_Type_Generated_PurrNet()
     {
-        Packer<global::PlayerInteractManager.State>.RegisterWriter(new WriteFunc<global::PlayerInteractManager.State>(Write));
-        DeltaPacker<global::PlayerInteractManager.State>.RegisterWriter(new DeltaWriteFunc<global::PlayerInteractManager.State>(WriteDelta));
-        Packer<global::PlayerInteractManager.State>.RegisterReader(new ReadFunc<global::PlayerInteractManager.State>(Read));
-        DeltaPacker<global::PlayerInteractManager.State>.RegisterReader(new DeltaReadFunc<global::PlayerInteractManager.State>(ReadDelta));
+        Packer<global::PlayerInteractManager.State>.RegisterWriter(Write);
+        DeltaPacker<global::PlayerInteractManager.State>.RegisterWriter(WriteDelta);
+        Packer<global::PlayerInteractManager.State>.RegisterReader(Read);
+        DeltaPacker<global::PlayerInteractManager.State>.RegisterReader(ReadDelta);
         PurrEquality.Override<global::PlayerInteractManager.State>();
     }
 }

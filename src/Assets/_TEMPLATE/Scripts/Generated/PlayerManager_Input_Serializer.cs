@@ -60,10 +60,10 @@ public static class PlayerManager_Input_Serializer
     [RegisterPackers(-1)]
     internal static void Register_Type_Generated_PurrNet()
     {
-        Packer<global::PlayerManager.Input>.RegisterWriter(new WriteFunc<global::PlayerManager.Input>(Write));
-        DeltaPacker<global::PlayerManager.Input>.RegisterWriter(new DeltaWriteFunc<global::PlayerManager.Input>(WriteDelta));
-        Packer<global::PlayerManager.Input>.RegisterReader(new ReadFunc<global::PlayerManager.Input>(Read));
-        DeltaPacker<global::PlayerManager.Input>.RegisterReader(new DeltaReadFunc<global::PlayerManager.Input>(ReadDelta));
+        Packer<global::PlayerManager.Input>.RegisterWriter(Write);
+        DeltaPacker<global::PlayerManager.Input>.RegisterWriter(WriteDelta);
+        Packer<global::PlayerManager.Input>.RegisterReader(Read);
+        DeltaPacker<global::PlayerManager.Input>.RegisterReader(ReadDelta);
         PurrEquality.Override<global::PlayerManager.Input>();
     }
 }

@@ -63,10 +63,10 @@ public static partial class PlayerManager_State_Serializer
     [RegisterPackers(-1)]
     internal static void Register_Type_Generated_PurrNet()
     {
-        Packer<global::PlayerManager.State>.RegisterWriter(new WriteFunc<global::PlayerManager.State>(Write));
-        DeltaPacker<global::PlayerManager.State>.RegisterWriter(new DeltaWriteFunc<global::PlayerManager.State>(WriteDelta));
-        Packer<global::PlayerManager.State>.RegisterReader(new ReadFunc<global::PlayerManager.State>(Read));
-        DeltaPacker<global::PlayerManager.State>.RegisterReader(new DeltaReadFunc<global::PlayerManager.State>(ReadDelta));
+        Packer<global::PlayerManager.State>.RegisterWriter(Write);
+        DeltaPacker<global::PlayerManager.State>.RegisterWriter(WriteDelta);
+        Packer<global::PlayerManager.State>.RegisterReader(Read);
+        DeltaPacker<global::PlayerManager.State>.RegisterReader(ReadDelta);
         PurrEquality.Override<global::PlayerManager.State>();
     }
 }

@@ -71,10 +71,10 @@ public static partial class PlayerRigidbodyMovement_Input_Serializer
     [RegisterPackers(-1)]
     internal static void Register_Type_Generated_PurrNet()
     {
-        Packer<global::PlayerRigidbodyMovement.Input>.RegisterWriter(new WriteFunc<global::PlayerRigidbodyMovement.Input>(Write));
-        DeltaPacker<global::PlayerRigidbodyMovement.Input>.RegisterWriter(new DeltaWriteFunc<global::PlayerRigidbodyMovement.Input>(WriteDelta));
-        Packer<global::PlayerRigidbodyMovement.Input>.RegisterReader(new ReadFunc<global::PlayerRigidbodyMovement.Input>(Read));
-        DeltaPacker<global::PlayerRigidbodyMovement.Input>.RegisterReader(new DeltaReadFunc<global::PlayerRigidbodyMovement.Input>(ReadDelta));
+        Packer<global::PlayerRigidbodyMovement.Input>.RegisterWriter(Write);
+        DeltaPacker<global::PlayerRigidbodyMovement.Input>.RegisterWriter(WriteDelta);
+        Packer<global::PlayerRigidbodyMovement.Input>.RegisterReader(Read);
+        DeltaPacker<global::PlayerRigidbodyMovement.Input>.RegisterReader(ReadDelta);
         PurrEquality.Override<global::PlayerRigidbodyMovement.Input>();
     }
 }

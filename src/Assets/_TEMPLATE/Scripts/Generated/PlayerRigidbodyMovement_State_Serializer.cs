@@ -99,10 +99,10 @@ public static partial class PlayerRigidbodyMovement_State_Serializer
     [RegisterPackers(-1)]
     internal static void Register_Type_Generated_PurrNet()
     {
-        Packer<global::PlayerRigidbodyMovement.State>.RegisterWriter(new WriteFunc<global::PlayerRigidbodyMovement.State>(Write));
-        DeltaPacker<global::PlayerRigidbodyMovement.State>.RegisterWriter(new DeltaWriteFunc<global::PlayerRigidbodyMovement.State>(WriteDelta));
-        Packer<global::PlayerRigidbodyMovement.State>.RegisterReader(new ReadFunc<global::PlayerRigidbodyMovement.State>(Read));
-        DeltaPacker<global::PlayerRigidbodyMovement.State>.RegisterReader(new DeltaReadFunc<global::PlayerRigidbodyMovement.State>(ReadDelta));
+        Packer<global::PlayerRigidbodyMovement.State>.RegisterWriter(Write);
+        DeltaPacker<global::PlayerRigidbodyMovement.State>.RegisterWriter(WriteDelta);
+        Packer<global::PlayerRigidbodyMovement.State>.RegisterReader(Read);
+        DeltaPacker<global::PlayerRigidbodyMovement.State>.RegisterReader(ReadDelta);
         PurrEquality.Override<global::PlayerRigidbodyMovement.State>();
     }
 }

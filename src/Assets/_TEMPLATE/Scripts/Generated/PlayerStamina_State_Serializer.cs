@@ -59,10 +59,10 @@ public static partial class PlayerStamina_State_Serializer
     [RegisterPackers(-1)]
     internal static void Register_Type_Generated_PurrNet()
     {
-        Packer<global::PlayerStamina.State>.RegisterWriter(new WriteFunc<global::PlayerStamina.State>(Write));
-        DeltaPacker<global::PlayerStamina.State>.RegisterWriter(new DeltaWriteFunc<global::PlayerStamina.State>(WriteDelta));
-        Packer<global::PlayerStamina.State>.RegisterReader(new ReadFunc<global::PlayerStamina.State>(Read));
-        DeltaPacker<global::PlayerStamina.State>.RegisterReader(new DeltaReadFunc<global::PlayerStamina.State>(ReadDelta));
+        Packer<global::PlayerStamina.State>.RegisterWriter(Write);
+        DeltaPacker<global::PlayerStamina.State>.RegisterWriter(WriteDelta);
+        Packer<global::PlayerStamina.State>.RegisterReader(Read);
+        DeltaPacker<global::PlayerStamina.State>.RegisterReader(ReadDelta);
         PurrEquality.Override<global::PlayerStamina.State>();
     }
 }

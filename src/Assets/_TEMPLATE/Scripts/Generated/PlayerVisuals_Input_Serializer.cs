@@ -67,10 +67,10 @@ public static partial class PlayerVisuals_Input_Serializer
     [RegisterPackers(-1)]
     internal static void Register_Type_Generated_PurrNet()
     {
-        Packer<global::PlayerVisuals.Input>.RegisterWriter(new WriteFunc<global::PlayerVisuals.Input>(Write));
-        DeltaPacker<global::PlayerVisuals.Input>.RegisterWriter(new DeltaWriteFunc<global::PlayerVisuals.Input>(WriteDelta));
-        Packer<global::PlayerVisuals.Input>.RegisterReader(new ReadFunc<global::PlayerVisuals.Input>(Read));
-        DeltaPacker<global::PlayerVisuals.Input>.RegisterReader(new DeltaReadFunc<global::PlayerVisuals.Input>(ReadDelta));
+        Packer<global::PlayerVisuals.Input>.RegisterWriter(Write);
+        DeltaPacker<global::PlayerVisuals.Input>.RegisterWriter(WriteDelta);
+        Packer<global::PlayerVisuals.Input>.RegisterReader(Read);
+        DeltaPacker<global::PlayerVisuals.Input>.RegisterReader(ReadDelta);
         PurrCopy.Override<global::PlayerVisuals.Input>();
         PurrEquality.Override<global::PlayerVisuals.Input>();
     }

@@ -71,10 +71,10 @@ public static partial class PlayerVisuals_State_Serializer
     [RegisterPackers(-1)]
     internal static void Register_Type_Generated_PurrNet()
     {
-        Packer<global::PlayerVisuals.State>.RegisterWriter(new WriteFunc<global::PlayerVisuals.State>(Write));
-        DeltaPacker<global::PlayerVisuals.State>.RegisterWriter(new DeltaWriteFunc<global::PlayerVisuals.State>(WriteDelta));
-        Packer<global::PlayerVisuals.State>.RegisterReader(new ReadFunc<global::PlayerVisuals.State>(Read));
-        DeltaPacker<global::PlayerVisuals.State>.RegisterReader(new DeltaReadFunc<global::PlayerVisuals.State>(ReadDelta));
+        Packer<global::PlayerVisuals.State>.RegisterWriter(Write);
+        DeltaPacker<global::PlayerVisuals.State>.RegisterWriter(WriteDelta);
+        Packer<global::PlayerVisuals.State>.RegisterReader(Read);
+        DeltaPacker<global::PlayerVisuals.State>.RegisterReader(ReadDelta);
         PurrCopy.Override<global::PlayerVisuals.State>();
         PurrEquality.Override<global::PlayerVisuals.State>();
     }
