@@ -31,14 +31,14 @@ namespace PurrNet.CodeGen.Serializers
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
 		public static bool WriteDelta(BitPacker stream, global::PlayerCosmetics.State oldValue, global::PlayerCosmetics.State value)
 		{
-			int num = stream.AdvanceOneBitAndSet();
-			bool flag = DeltaPacker<string>.WriteFunc(stream, oldValue.currentColorID, value.currentColorID);
-			flag |= DeltaPacker<string>.WriteFunc(stream, oldValue.currentEyesID, value.currentEyesID);
-			flag |= DeltaPacker<string>.WriteFunc(stream, oldValue.currentMouthID, value.currentMouthID);
-			flag |= DeltaPacker<string>.WriteFunc(stream, oldValue.currentHatID, value.currentHatID);
-			flag |= DeltaPacker<string>.WriteFunc(stream, oldValue.currentBodyID, value.currentBodyID);
-			if (!flag) {
-				stream.ResetFlagAtAndMovePosition(num);
+			int flagPosition = stream.AdvanceOneBitAndSet();
+			bool wroteDelta = DeltaPacker<string>.WriteFunc(stream, oldValue.currentColorID, value.currentColorID);
+			wroteDelta |= DeltaPacker<string>.WriteFunc(stream, oldValue.currentEyesID, value.currentEyesID);
+			wroteDelta |= DeltaPacker<string>.WriteFunc(stream, oldValue.currentMouthID, value.currentMouthID);
+			wroteDelta |= DeltaPacker<string>.WriteFunc(stream, oldValue.currentHatID, value.currentHatID);
+			wroteDelta |= DeltaPacker<string>.WriteFunc(stream, oldValue.currentBodyID, value.currentBodyID);
+			if (!wroteDelta) {
+				stream.ResetFlagAtAndMovePosition(flagPosition);
 				return false;
 			}
 			return true;

@@ -25,11 +25,11 @@ namespace PurrNet.CodeGen.Serializers
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
 		public static bool WriteDelta(BitPacker stream, PlayerInventory.Input oldValue, PlayerInventory.Input value)
 		{
-			int num = stream.AdvanceOneBitAndSet();
-			bool flag = DeltaPacker<bool>.WriteFunc(stream, oldValue.equipHammer, value.equipHammer);
-			flag |= DeltaPacker<bool>.WriteFunc(stream, oldValue.equipWhetstone, value.equipWhetstone);
-			if (!flag) {
-				stream.ResetFlagAtAndMovePosition(num);
+			int flagPosition = stream.AdvanceOneBitAndSet();
+			bool wroteDelta = DeltaPacker<bool>.WriteFunc(stream, oldValue.equipHammer, value.equipHammer);
+			wroteDelta |= DeltaPacker<bool>.WriteFunc(stream, oldValue.equipWhetstone, value.equipWhetstone);
+			if (!wroteDelta) {
+				stream.ResetFlagAtAndMovePosition(flagPosition);
 				return false;
 			}
 			return true;

@@ -25,11 +25,11 @@ namespace PurrNet.CodeGen.Serializers
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
 		public static bool WriteDelta(BitPacker stream, global::PlayerInventory.State oldValue, global::PlayerInventory.State value)
 		{
-			int num = stream.AdvanceOneBitAndSet();
-			bool flag = DeltaPacker<bool>.WriteFunc(stream, oldValue.holdingHammer, value.holdingHammer);
-			flag |= DeltaPacker<bool>.WriteFunc(stream, oldValue.holdingWhetstone, value.holdingWhetstone);
-			if (!flag) {
-				stream.ResetFlagAtAndMovePosition(num);
+			int flagPosition = stream.AdvanceOneBitAndSet();
+			bool wroteDelta = DeltaPacker<bool>.WriteFunc(stream, oldValue.holdingHammer, value.holdingHammer);
+			wroteDelta |= DeltaPacker<bool>.WriteFunc(stream, oldValue.holdingWhetstone, value.holdingWhetstone);
+			if (!wroteDelta) {
+				stream.ResetFlagAtAndMovePosition(flagPosition);
 				return false;
 			}
 			return true;

@@ -25,11 +25,11 @@ namespace PurrNet.CodeGen.Serializers
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
 		public static bool WriteDelta(BitPacker stream, PlayerTutorialManager.State oldValue, PlayerTutorialManager.State value)
 		{
-			int num = stream.AdvanceOneBitAndSet();
-			bool flag = DeltaPacker<bool>.WriteFunc(stream, oldValue.HasQuenched, value.HasQuenched);
-			flag |= DeltaPacker<bool>.WriteFunc(stream, oldValue.HasEquippedHandle, value.HasEquippedHandle);
-			if (!flag) {
-				stream.ResetFlagAtAndMovePosition(num);
+			int flagPosition = stream.AdvanceOneBitAndSet();
+			bool wroteDelta = DeltaPacker<bool>.WriteFunc(stream, oldValue.HasQuenched, value.HasQuenched);
+			wroteDelta |= DeltaPacker<bool>.WriteFunc(stream, oldValue.HasEquippedHandle, value.HasEquippedHandle);
+			if (!wroteDelta) {
+				stream.ResetFlagAtAndMovePosition(flagPosition);
 				return false;
 			}
 			return true;

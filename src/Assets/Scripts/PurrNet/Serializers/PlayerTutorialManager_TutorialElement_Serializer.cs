@@ -47,13 +47,13 @@ namespace PurrNet.CodeGen.Serializers
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
         public static bool WriteDelta(global::PurrNet.Packing.BitPacker stream, global::PlayerTutorialManager.TutorialElement oldValue, global::PlayerTutorialManager.TutorialElement value)
         {
-            var written = stream.AdvanceOneBitAndSet();
+            var flagPosition = stream.AdvanceOneBitAndSet();
             bool anyChanges = global::PurrNet.Packing.DeltaPacker<string>.WriteFunc(stream, oldValue.title, value.title);
             anyChanges |= global::PurrNet.Packing.DeltaPacker<string>.WriteFunc(stream, oldValue.description, value.description);
             anyChanges |= global::PurrNet.Packing.DeltaPacker<global::UnityEngine.Sprite>.WriteFunc(stream, oldValue.icon, value.icon);
             if (!anyChanges)
             {
-                stream.ResetFlagAtAndMovePosition(written);
+                stream.ResetFlagAtAndMovePosition(flagPosition);
                 return false;
             }
             return true;

@@ -47,13 +47,13 @@ namespace PurrNet.CodeGen.Serializers
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
         public static bool WriteDelta(global::PurrNet.Packing.BitPacker stream, global::RoundRunningState.PendingSpawns oldValue, global::RoundRunningState.PendingSpawns value)
         {
-            var written = stream.AdvanceOneBitAndSet();
+            var flagPosition = stream.AdvanceOneBitAndSet();
             bool anyChanges = global::PurrNet.Packing.DeltaPacker<global::PurrNet.PlayerID>.WriteFunc(stream, oldValue.player, value.player);
             anyChanges |= global::PurrNet.Packing.DeltaPacker<global::UnityEngine.Vector3>.WriteFunc(stream, oldValue.spawnPos, value.spawnPos);
             anyChanges |= global::PurrNet.Packing.DeltaPacker<float>.WriteFunc(stream, oldValue.timer, value.timer);
             if (!anyChanges)
             {
-                stream.ResetFlagAtAndMovePosition(written);
+                stream.ResetFlagAtAndMovePosition(flagPosition);
                 return false;
             }
             return true;

@@ -23,10 +23,10 @@ namespace PurrNet.CodeGen.Serializers
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
 		public static bool WriteDelta(BitPacker stream, global::SlimeMovement.State oldValue, global::SlimeMovement.State value)
 		{
-			int num = stream.AdvanceOneBitAndSet();
-			bool flag = DeltaPacker<float>.WriteFunc(stream, oldValue.jumpTimer, value.jumpTimer);
-			if (!flag) {
-				stream.ResetFlagAtAndMovePosition(num);
+			int flagPosition = stream.AdvanceOneBitAndSet();
+			bool wroteDelta = DeltaPacker<float>.WriteFunc(stream, oldValue.jumpTimer, value.jumpTimer);
+			if (!wroteDelta) {
+				stream.ResetFlagAtAndMovePosition(flagPosition);
 				return false;
 			}
 			return true;

@@ -47,13 +47,13 @@ namespace PurrNet.CodeGen.Serializers
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
         public static bool WriteDelta(global::PurrNet.Packing.BitPacker stream, global::SpawningStructuresAndPlayersState.PlayerInfo oldValue, global::SpawningStructuresAndPlayersState.PlayerInfo value)
         {
-            var written = stream.AdvanceOneBitAndSet();
+            var flagPosition = stream.AdvanceOneBitAndSet();
             bool anyChanges = global::PurrNet.Packing.DeltaPacker<global::PurrNet.PlayerID>.WriteFunc(stream, oldValue.player, value.player);
             anyChanges |= global::PurrNet.Packing.DeltaPacker<int>.WriteFunc(stream, oldValue.lives, value.lives);
             anyChanges |= global::PurrNet.Packing.DeltaPacker<global::UnityEngine.Vector3>.WriteFunc(stream, oldValue.spawnPosition, value.spawnPosition);
             if (!anyChanges)
             {
-                stream.ResetFlagAtAndMovePosition(written);
+                stream.ResetFlagAtAndMovePosition(flagPosition);
                 return false;
             }
             return true;

@@ -25,11 +25,11 @@ namespace PurrNet.CodeGen.Serializers
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
 		public static bool WriteDelta(BitPacker stream, SwordEnchantments.State oldValue, SwordEnchantments.State value)
 		{
-			int num = stream.AdvanceOneBitAndSet();
-			bool flag = DeltaPacker<bool>.WriteFunc(stream, oldValue.isEnchanted, value.isEnchanted);
-			flag |= DeltaPacker<int>.WriteFunc(stream, (int)oldValue.enchantmentType, (int)value.enchantmentType);
-			if (!flag) {
-				stream.ResetFlagAtAndMovePosition(num);
+			int flagPosition = stream.AdvanceOneBitAndSet();
+			bool wroteDelta = DeltaPacker<bool>.WriteFunc(stream, oldValue.isEnchanted, value.isEnchanted);
+			wroteDelta |= DeltaPacker<int>.WriteFunc(stream, (int)oldValue.enchantmentType, (int)value.enchantmentType);
+			if (!wroteDelta) {
+				stream.ResetFlagAtAndMovePosition(flagPosition);
 				return false;
 			}
 			return true;

@@ -32,14 +32,14 @@ namespace PurrNet.CodeGen.Serializers
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
 		public static bool WriteDelta(BitPacker stream, SwordMesh.DeformationData oldValue, SwordMesh.DeformationData value)
 		{
-			int num = stream.AdvanceOneBitAndSet();
-			bool flag = DeltaPacker<Vector3>.WriteFunc(stream, oldValue.localDeformPosition, value.localDeformPosition);
-			flag |= DeltaPacker<float>.WriteFunc(stream, oldValue.hammerRadius, value.hammerRadius);
-			flag |= DeltaPacker<float>.WriteFunc(stream, oldValue.hammerStrength, value.hammerStrength);
-			flag |= DeltaPacker<float>.WriteFunc(stream, oldValue.hammerSmoothing, value.hammerSmoothing);
-			flag |= DeltaPacker<float>.WriteFunc(stream, oldValue.currentSwordHeat, value.currentSwordHeat);
-			if (!flag) {
-				stream.ResetFlagAtAndMovePosition(num);
+			int flagPosition = stream.AdvanceOneBitAndSet();
+			bool wroteDelta = DeltaPacker<Vector3>.WriteFunc(stream, oldValue.localDeformPosition, value.localDeformPosition);
+			wroteDelta |= DeltaPacker<float>.WriteFunc(stream, oldValue.hammerRadius, value.hammerRadius);
+			wroteDelta |= DeltaPacker<float>.WriteFunc(stream, oldValue.hammerStrength, value.hammerStrength);
+			wroteDelta |= DeltaPacker<float>.WriteFunc(stream, oldValue.hammerSmoothing, value.hammerSmoothing);
+			wroteDelta |= DeltaPacker<float>.WriteFunc(stream, oldValue.currentSwordHeat, value.currentSwordHeat);
+			if (!wroteDelta) {
+				stream.ResetFlagAtAndMovePosition(flagPosition);
 				return false;
 			}
 			return true;
@@ -93,12 +93,12 @@ namespace PurrNet.CodeGen.Serializers
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
 		public static bool WriteDelta(BitPacker stream, SwordMesh.PaintData oldValue, SwordMesh.PaintData value)
 		{
-			int num = stream.AdvanceOneBitAndSet();
-			bool flag = DeltaPacker<float>.WriteFunc(stream, oldValue.sharpnessDecrease, value.sharpnessDecrease);
-			flag |= DeltaPacker<Vector3>.WriteFunc(stream, oldValue.localPaintPosition, value.localPaintPosition);
-			flag |= DeltaPacker<float>.WriteFunc(stream, oldValue.whetstoneRadius, value.whetstoneRadius);
-			if (!flag) {
-				stream.ResetFlagAtAndMovePosition(num);
+			int flagPosition = stream.AdvanceOneBitAndSet();
+			bool wroteDelta = DeltaPacker<float>.WriteFunc(stream, oldValue.sharpnessDecrease, value.sharpnessDecrease);
+			wroteDelta |= DeltaPacker<Vector3>.WriteFunc(stream, oldValue.localPaintPosition, value.localPaintPosition);
+			wroteDelta |= DeltaPacker<float>.WriteFunc(stream, oldValue.whetstoneRadius, value.whetstoneRadius);
+			if (!wroteDelta) {
+				stream.ResetFlagAtAndMovePosition(flagPosition);
 				return false;
 			}
 			return true;

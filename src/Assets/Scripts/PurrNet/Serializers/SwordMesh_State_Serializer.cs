@@ -45,12 +45,12 @@ namespace PurrNet.CodeGen.Serializers
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
         public static bool WriteDelta(global::PurrNet.Packing.BitPacker stream, global::SwordMesh.State oldValue, global::SwordMesh.State value)
         {
-            var written = stream.AdvanceOneBitAndSet();
+            var flagPosition = stream.AdvanceOneBitAndSet();
             bool anyChanges = global::PurrNet.Packing.DeltaPacker<global::PurrNet.Pooling.DisposableList<global::SwordMesh.DeformationData>>.WriteFunc(stream, oldValue.deformationData, value.deformationData);
             anyChanges |= global::PurrNet.Packing.DeltaPacker<global::PurrNet.Pooling.DisposableList<global::SwordMesh.PaintData>>.WriteFunc(stream, oldValue.paintData, value.paintData);
             if (!anyChanges)
             {
-                stream.ResetFlagAtAndMovePosition(written);
+                stream.ResetFlagAtAndMovePosition(flagPosition);
                 return false;
             }
             return true;

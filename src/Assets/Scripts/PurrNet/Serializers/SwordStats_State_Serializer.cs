@@ -69,7 +69,7 @@ namespace PurrNet.CodeGen.Serializers
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
         public static bool WriteDelta(global::PurrNet.Packing.BitPacker stream, global::SwordStats.State oldValue, global::SwordStats.State value)
         {
-            var written = stream.AdvanceOneBitAndSet();
+            var flagPosition = stream.AdvanceOneBitAndSet();
             bool anyChanges = global::PurrNet.Packing.DeltaPacker<float>.WriteFunc(stream, oldValue.damage, value.damage);
             anyChanges |= global::PurrNet.Packing.DeltaPacker<float>.WriteFunc(stream, oldValue.attackSpeed, value.attackSpeed);
             anyChanges |= global::PurrNet.Packing.DeltaPacker<float>.WriteFunc(stream, oldValue.range, value.range);
@@ -86,7 +86,7 @@ namespace PurrNet.CodeGen.Serializers
             anyChanges |= global::PurrNet.Packing.DeltaPacker<global::System.Nullable<global::PackedMetalData>>.WriteFunc(stream, oldValue.packedMetalData, value.packedMetalData);
             if (!anyChanges)
             {
-                stream.ResetFlagAtAndMovePosition(written);
+                stream.ResetFlagAtAndMovePosition(flagPosition);
                 return false;
             }
             return true;
