@@ -26,9 +26,7 @@ public static class GameManager_State_Serializer
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     public static bool WriteDelta(BitPacker stream, global::GameManager.State oldValue, global::GameManager.State value)
     {
-        bool hasWrittenDelta = stream.WriteBit(false);
-        
-        return hasWrittenDelta;
+        return stream.WriteBit(false);
     }
     
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
