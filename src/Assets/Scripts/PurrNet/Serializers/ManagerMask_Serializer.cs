@@ -16,7 +16,7 @@ namespace Crosstales.BWF.Model.Enum.PurrNet.CodeGen.Serializers
 {
     [global::PurrNet.Packing.GeneratedByIL]
     [global::UnityEngine.Scripting.Preserve]
-    public static partial class Crosstales_BWF_Model_Enum_ManagerMask_Serializer
+    public static class Crosstales_BWF_Model_Enum_ManagerMask_Serializer
     {
         /// <summary>
         /// Direct generated serializer for Crosstales.BWF.Model.Enum.ManagerMask.

@@ -16,7 +16,7 @@ namespace PurrNet.CodeGen.Serializers
 {
     [global::PurrNet.Packing.GeneratedByIL]
     [global::UnityEngine.Scripting.Preserve]
-    public static partial class RoundRunningState_PendingSpawns_Serializer
+    public static class RoundRunningState_PendingSpawns_Serializer
     {
         /// <summary>
         /// Direct generated serializer for RoundRunningState.PendingSpawns.

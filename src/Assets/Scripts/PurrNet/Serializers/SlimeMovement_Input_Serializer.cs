@@ -6,7 +6,7 @@ namespace PurrNet.CodeGen.Serializers
 {
 	[GeneratedByIL]
 	[Preserve]
-	public static partial class SlimeMovement_Input_Serializer
+	public static class SlimeMovement_Input_Serializer
 	{
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
 		public static void Write(BitPacker stream, SlimeMovement.Input value)

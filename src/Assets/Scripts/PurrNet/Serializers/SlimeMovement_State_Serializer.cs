@@ -6,7 +6,7 @@ namespace PurrNet.CodeGen.Serializers
 {
 	[GeneratedByIL]
 	[Preserve]
-	public static partial class SlimeMovement_State_Serializer
+	public static class SlimeMovement_State_Serializer
 	{
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
 		public static void Write(BitPacker stream, global::SlimeMovement.State value)

@@ -16,7 +16,7 @@ namespace PurrNet.CodeGen.Serializers
 {
     [global::PurrNet.Packing.GeneratedByIL]
     [global::UnityEngine.Scripting.Preserve]
-    public static partial class SpawningStructuresAndPlayersState_PlayerInfo_Serializer
+    public static class SpawningStructuresAndPlayersState_PlayerInfo_Serializer
     {
         /// <summary>
         /// Direct generated serializer for SpawningStructuresAndPlayersState.PlayerInfo.

@@ -16,7 +16,7 @@ namespace PurrNet.CodeGen.Serializers
 {
     [global::PurrNet.Packing.GeneratedByIL]
     [global::UnityEngine.Scripting.Preserve]
-    public static partial class SwordEnchantments_EnchantmentType_Serializer
+    public static class SwordEnchantments_EnchantmentType_Serializer
     {
         /// <summary>
         /// Direct generated serializer for SwordEnchantments.EnchantmentType.

@@ -6,7 +6,7 @@ namespace PurrNet.CodeGen.Serializers
 {
 	[GeneratedByIL]
 	[Preserve]
-	public static partial class SwordEnchantments_State_Serializer
+	public static class SwordEnchantments_State_Serializer
 	{
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
 		public static void Write(BitPacker stream, SwordEnchantments.State value)

@@ -7,7 +7,7 @@ namespace PurrNet.CodeGen.Serializers
 {
 	[GeneratedByIL]
 	[Preserve]
-	public static partial class SwordMesh_DeformationData_Serializer
+	public static class SwordMesh_DeformationData_Serializer
 	{
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
 		public static void Write(BitPacker stream, SwordMesh.DeformationData value)
@@ -72,7 +72,7 @@ namespace PurrNet.CodeGen.Serializers
 
 	[GeneratedByIL]
 	[Preserve]
-	public static partial class SwordMesh_PaintData_Serializer
+	public static class SwordMesh_PaintData_Serializer
 	{
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
 		public static void Write(BitPacker stream, SwordMesh.PaintData value)

@@ -16,7 +16,7 @@ namespace PurrNet.CodeGen.Serializers
 {
     [global::PurrNet.Packing.GeneratedByIL]
     [global::UnityEngine.Scripting.Preserve]
-    public static partial class SwordStats_State_Serializer
+    public static class SwordStats_State_Serializer
     {
         /// <summary>
         /// Direct generated serializer for SwordStats.State.

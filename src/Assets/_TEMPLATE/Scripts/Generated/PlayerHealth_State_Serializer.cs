@@ -11,7 +11,7 @@ namespace PurrNet.CodeGen.Serializers
 {
 [GeneratedByIL]
 [Preserve]
-public static partial class PlayerHealth_State_Serializer
+public static class PlayerHealth_State_Serializer
 {
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     public static void Write(BitPacker stream, global::PlayerHealth.State value)

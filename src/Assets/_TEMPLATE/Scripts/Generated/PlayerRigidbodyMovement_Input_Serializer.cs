@@ -11,7 +11,7 @@ namespace PurrNet.CodeGen.Serializers
 {
 [GeneratedByIL]
 [Preserve]
-public static partial class PlayerRigidbodyMovement_Input_Serializer
+public static class PlayerRigidbodyMovement_Input_Serializer
 {
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     public static void Write(BitPacker stream, global::PlayerRigidbodyMovement.Input value)

@@ -11,7 +11,7 @@ namespace PurrNet.CodeGen.Serializers
 {
 [GeneratedByIL]
 [Preserve]
-public static partial class PlayerRigidbodyMovement_State_Serializer
+public static class PlayerRigidbodyMovement_State_Serializer
 {
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     public static void Write(BitPacker stream, global::PlayerRigidbodyMovement.State value)

@@ -11,7 +11,7 @@ namespace PurrNet.CodeGen.Serializers
 {
 [GeneratedByIL]
 [Preserve]
-public static partial class PlayerVisuals_State_Serializer
+public static class PlayerVisuals_State_Serializer
 {
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     public static void Write(BitPacker stream, global::PlayerVisuals.State value)
