@@ -30,8 +30,7 @@ public class RoundRunningState : PredictedStateNode<RoundRunningState.RunningSta
     {
         get
         {
-            bool active = machine.currentStateNode is RoundRunningState rs && rs == this;
-            return active;
+            return machine.currentStateNode is RoundRunningState rs && rs == this;
         }
     }
 
