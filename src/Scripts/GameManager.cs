@@ -78,20 +78,17 @@ public class GameManager : PredictedIdentity<GameManager.State>
 
         public State Add(State a, State b)
         {
-            State final = a;
-            return final;
+            return a;
         }
 
         public State Negate(State a)
         {
-            State final = a;
-            return final;
+            return a;
         }
 
         public State Scale(State a, float b)
         {
-            State final = a;
-            return final;
+            return a;
         }
         
         public bool PurrEquals(State other) => true;

@@ -408,20 +408,17 @@ public class SpawningStructuresAndPlayersState : PredictedStateNode<SpawningStru
 
         public SpawnState Add(SpawnState a, SpawnState b)
         {
-            SpawnState final = a;
-            return final;
+            return a;
         }
 
         public SpawnState Negate(SpawnState a)
         {
-            SpawnState final = a;
-            return final;
+            return a;
         }
 
         public SpawnState Scale(SpawnState a, float b)
         {
-            SpawnState final = a;
-            return final;
+            return a;
         }
         
         public bool PurrEquals(SpawnState other) => PurrEquality<DisposableList<PlayerInfo>>.Equals(other.spawnedPlayers, spawnedPlayers) && other.stateVersion == stateVersion;

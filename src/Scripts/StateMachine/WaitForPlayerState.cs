@@ -62,20 +62,17 @@ public class WaitForPlayerState : PredictedStateNode<WaitForPlayerState.WaitStat
 
         public WaitState Add(WaitState a, WaitState b)
         {
-            WaitState final = a;
-            return final;
+            return a;
         }
 
         public WaitState Negate(WaitState a)
         {
-            WaitState final = a;
-            return final;
+            return a;
         }
 
         public WaitState Scale(WaitState a, float b)
         {
-            WaitState final = a;
-            return final;
+            return a;
         }
         
         public bool PurrEquals(WaitState other) => other.expectedPlayers == expectedPlayers;
