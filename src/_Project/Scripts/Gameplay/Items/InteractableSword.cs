@@ -402,8 +402,8 @@ public class InteractableSword : PredictedIdentity<InteractableSword.Input, Inte
         {
             AudioManager.instance.Play("Damage", target.transform);
             target.GetComponent<FlashMaterials>().StartFlash(false);
-            var dmgPUINP = UnityProxy.Instantiate(damagePopUpPrefab, target.transform.position + (Vector3.up * 1.5f), Quaternion.identity);
-            dmgPUINP.GetComponent<DamagePopUp>().SetDamageText((int)swordStats.currentState.damage);
+            var damagePopUp = UnityProxy.Instantiate(damagePopUpPrefab, target.transform.position + (Vector3.up * 1.5f), Quaternion.identity);
+            damagePopUp.GetComponent<DamagePopUp>().SetDamageText((int)swordStats.currentState.damage);
         }
         
         if (swordStats.currentState.damage >= 0.5f)
