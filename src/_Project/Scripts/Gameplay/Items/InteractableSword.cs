@@ -248,11 +248,11 @@ public class InteractableSword : PredictedIdentity<InteractableSword.Input, Inte
             if (this.CanAnimate())
             {
                 Vector3 effectPosition = Vector3.Lerp(transform.position, target.transform.position, 0.5f);
-                var splatoObj = UnityProxy.Instantiate(parryParticles, effectPosition, Quaternion.identity);
-                UnityProxy.Destroy(splatoObj.gameObject, 2f);
+                var partObj = UnityProxy.Instantiate(parryParticles, effectPosition, Quaternion.identity);
+                UnityProxy.Destroy(partObj.gameObject, 2f);
                 
-                AudioManager.instance.Play("Parry", splatoObj.transform);
-                AudioManager.instance.Play("Block", splatoObj.transform);
+                AudioManager.instance.Play("Parry", partObj.transform);
+                AudioManager.instance.Play("Block", partObj.transform);
 
                 if (attackingPlayer.HasValue)
                 {
@@ -290,9 +290,9 @@ public class InteractableSword : PredictedIdentity<InteractableSword.Input, Inte
             
             if (!predictionManager.isReplaying)
             {
-                var splatoObj = UnityProxy.Instantiate(blockParticles, Vector3.Lerp(transform.position, target.transform.position, 0.5f), Quaternion.identity);
-                UnityProxy.Destroy(splatoObj.gameObject, 2f);
-                AudioManager.instance.Play("Block", splatoObj.transform);
+                var partObj = UnityProxy.Instantiate(blockParticles, Vector3.Lerp(transform.position, target.transform.position, 0.5f), Quaternion.identity);
+                UnityProxy.Destroy(partObj.gameObject, 2f);
+                AudioManager.instance.Play("Block", partObj.transform);
             }
         }
         else if (!blocking)
