@@ -13,14 +13,14 @@ public class Interactable : StatelessPredictedIdentity
 
     protected override void LateAwake()
     {
-        if (TryGetComponent(out FlashMaterials fm))
+        if (TryGetComponent(out FlashMaterials flashMaterials))
         {
-            meshRenderers = fm.meshRenderers;
+            meshRenderers = flashMaterials.meshRenderers;
             return;
         }
-        else if (TryGetComponent(out InteractableItem ii))
+        else if (TryGetComponent(out InteractableItem interactableItem))
         {
-            meshRenderers = new[] { ii.actualVisuals.GetComponent<MeshRenderer>() };
+            meshRenderers = new[] { interactableItem.actualVisuals.GetComponent<MeshRenderer>() };
             return;
         }
         else if (TryGetComponent(out MeshRenderer mr))
@@ -33,8 +33,8 @@ public class Interactable : StatelessPredictedIdentity
             List<MeshRenderer> foundRenderers = new();
             for (int i = 0; i < transform.childCount; i++)
             {
-                if (transform.GetChild(i).TryGetComponent(out MeshRenderer mrr))
-                    foundRenderers.Add(mrr);
+                if (transform.GetChild(i).TryGetComponent(out MeshRenderer childRenderer))
+                    foundRenderers.Add(childRenderer);
             }
             meshRenderers = foundRenderers.ToArray();
         }
