@@ -42,8 +42,7 @@ public class InteractableForge : InteractableProcessor
         var originalSlotPosition = GetComponent<InteractableStationReferences>().originalSlotPosition;
         var bounds = heldItem.GetComponent<MeshCollider>().bounds.extents;
         float radius = Mathf.Max(Mathf.Max(bounds.x, bounds.y), bounds.z);
-        var position = originalSlotPosition + itemSlot.right * radius;
-        return position;
+        return originalSlotPosition + itemSlot.right * radius;
     }
 
     public override void InteractEffects()

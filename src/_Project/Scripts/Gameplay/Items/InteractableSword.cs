@@ -182,8 +182,7 @@ public class InteractableSword : PredictedIdentity<InteractableSword.Input, Inte
     public float GetKnockback()
     {
         float timeMultiplier = swordStats.currentState.attackSpeed;
-        float knockBackCalculated = knockback * (1f / timeMultiplier) * 9f;
-        return knockBackCalculated;
+        return knockback * (1f / timeMultiplier) * 9f;
     }
 
     void DealDamage(PlayerManager target, PlayerID? attackingPlayer, out bool killedPlayer)
