@@ -182,8 +182,7 @@ public class InteractableSword : PredictedIdentity<InteractableSword.Input, Inte
     public float GetKnockback()
     {
         float timeMultiplier = swordStats.currentState.attackSpeed;
-        float knockBackCalculated = knockback * (1f / timeMultiplier) * 9f;
-        return knockBackCalculated;
+        return knockback * (1f / timeMultiplier) * 9f;
     }
 
     void DealDamage(PlayerManager target, PlayerID? attackingPlayer, out bool killedPlayer)
@@ -248,11 +247,11 @@ public class InteractableSword : PredictedIdentity<InteractableSword.Input, Inte
             if (this.CanAnimate())
             {
                 Vector3 effectPosition = Vector3.Lerp(transform.position, target.transform.position, 0.5f);
-                var splatoObj = UnityProxy.Instantiate(parryParticles, effectPosition, Quaternion.identity);
-                UnityProxy.Destroy(splatoObj.gameObject, 2f);
+                var partObj = UnityProxy.Instantiate(parryParticles, effectPosition, Quaternion.identity);
+                UnityProxy.Destroy(partObj.gameObject, 2f);
                 
-                AudioManager.instance.Play("Parry", splatoObj.transform);
-                AudioManager.instance.Play("Block", splatoObj.transform);
+                AudioManager.instance.Play("Parry", partObj.transform);
+                AudioManager.instance.Play("Block", partObj.transform);
 
                 if (attackingPlayer.HasValue)
                 {
@@ -290,9 +289,9 @@ public class InteractableSword : PredictedIdentity<InteractableSword.Input, Inte
             
             if (!predictionManager.isReplaying)
             {
-                var splatoObj = UnityProxy.Instantiate(blockParticles, Vector3.Lerp(transform.position, target.transform.position, 0.5f), Quaternion.identity);
-                UnityProxy.Destroy(splatoObj.gameObject, 2f);
-                AudioManager.instance.Play("Block", splatoObj.transform);
+                var partObj = UnityProxy.Instantiate(blockParticles, Vector3.Lerp(transform.position, target.transform.position, 0.5f), Quaternion.identity);
+                UnityProxy.Destroy(partObj.gameObject, 2f);
+                AudioManager.instance.Play("Block", partObj.transform);
             }
         }
         else if (!blocking)
@@ -402,8 +401,8 @@ public class InteractableSword : PredictedIdentity<InteractableSword.Input, Inte
         {
             AudioManager.instance.Play("Damage", target.transform);
             target.GetComponent<FlashMaterials>().StartFlash(false);
-            var dmgPUINP = UnityProxy.Instantiate(damagePopUpPrefab, target.transform.position + (Vector3.up * 1.5f), Quaternion.identity);
-            dmgPUINP.GetComponent<DamagePopUp>().SetDamageText((int)swordStats.currentState.damage);
+            var damagePopUp = UnityProxy.Instantiate(damagePopUpPrefab, target.transform.position + (Vector3.up * 1.5f), Quaternion.identity);
+            damagePopUp.GetComponent<DamagePopUp>().SetDamageText((int)swordStats.currentState.damage);
         }
         
         if (swordStats.currentState.damage >= 0.5f)
