@@ -218,20 +218,17 @@ public class InteractableProcessor : PredictedIdentity<InteractableProcessor.Sta
 
         public State Add(State a, State b)
         {
-            var newState = a;
-            return newState;
+            return a;
         }
 
         public State Negate(State a)
         {
-            var newState = a;
-            return newState;
+            return a;
         }
 
         public State Scale(State a, float b)
         {
-            var newState = a;
-            return newState;
+            return a;
         }
     }
 }

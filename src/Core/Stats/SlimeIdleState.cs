@@ -13,20 +13,17 @@ public class SlimeIdleState : PredictedStateNode<SlimeIdleState.IdleState>
 
         public IdleState Add(IdleState a, IdleState b)
         {
-            IdleState d = a;
-            return d;
+            return a;
         }
 
         public IdleState Negate(IdleState a)
         {
-            IdleState b = a;
-            return b;
+            return a;
         }
 
         public IdleState Scale(IdleState a, float b)
         {
-            IdleState d = a;
-            return d;
+            return a;
         }
     }
 

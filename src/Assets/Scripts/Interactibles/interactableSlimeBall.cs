@@ -129,18 +129,15 @@ public class interactableSlimeBall : PredictedIdentity<interactableSlimeBall.Sta
 
         public State Add(State a, State b)
         {
-            var result = a;
-            return result;
+            return a;
         }
         public State Negate(State a)
         {
-            var result = a;
-            return result;
+            return a;
         }
         public State Scale(State a, float b)
         {
-            var result = a;
-            return result;
+            return a;
         }
         public bool PurrEquals(State other)
         {

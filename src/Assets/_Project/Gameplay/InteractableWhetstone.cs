@@ -156,20 +156,17 @@ public class InteractableWhetstone : PredictedIdentity<InteractableWhetstone.Inp
 
         public State Add(State a, State b)
         {
-            var newState = a;
-            return newState;
+            return a;
         }
 
         public State Negate(State a)
         {
-            var newState = a;
-            return newState;
+            return a;
         }
 
         public State Scale(State a, float b)
         {
-            var newState = a;
-            return newState;
+            return a;
         }
     }
 }
