@@ -110,8 +110,8 @@ public class InteractableQuenchBarrel : InteractableProcessor
     {
         var itemSlot = GetComponent<InteractableStationReferences>().ItemSlot;
         var itemBounds = heldItem.GetComponent<MeshCollider>().bounds;
-        float shortestSide = Mathf.Max(Mathf.Max(itemBounds.size.x, itemBounds.size.y), itemBounds.size.z);
-        return new Vector3(itemSlot.position.x, transform.position.y + shortestSide + 0.1f, itemSlot.position.z);
+        float longestSide = Mathf.Max(Mathf.Max(itemBounds.size.x, itemBounds.size.y), itemBounds.size.z);
+        return new Vector3(itemSlot.position.x, transform.position.y + longestSide + 0.1f, itemSlot.position.z);
     }
 
     public override void InteractEffects()

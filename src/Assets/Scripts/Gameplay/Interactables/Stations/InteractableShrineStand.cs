@@ -44,8 +44,8 @@ public class InteractableShrineStand : InteractableProcessor
         var itemSlot = GetComponent<InteractableStationReferences>().ItemSlot;
         var originalPos = GetComponent<InteractableStationReferences>().originalSlotPosition;
         var itemBounds = heldItem.GetComponent<MeshCollider>().bounds;
-        float shortestSide = Mathf.Max(Mathf.Max(itemBounds.extents.x, itemBounds.extents.y), itemBounds.extents.z);
-        return originalPos + itemSlot.right * shortestSide * 0.5f;
+        float longestSide = Mathf.Max(Mathf.Max(itemBounds.extents.x, itemBounds.extents.y), itemBounds.extents.z);
+        return originalPos + itemSlot.right * longestSide * 0.5f;
     }
 
     public override void InteractEffects()

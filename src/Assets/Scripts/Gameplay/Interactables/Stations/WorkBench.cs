@@ -111,8 +111,8 @@ public class InteractableStation : PredictedIdentity<InteractableStation.State>
         var itemSlot = GetComponent<InteractableStationReferences>().ItemSlot;
         var originalPos = GetComponent<InteractableStationReferences>().originalSlotPosition;
         var itemBounds = heldItem.GetComponent<MeshCollider>().bounds;
-        float shortestSide = Mathf.Max(Mathf.Max(itemBounds.extents.x, itemBounds.extents.y), itemBounds.extents.z);
-        return originalPos + itemSlot.right * shortestSide * 0.8f;
+        float longestSide = Mathf.Max(Mathf.Max(itemBounds.extents.x, itemBounds.extents.y), itemBounds.extents.z);
+        return originalPos + itemSlot.right * longestSide * 0.8f;
     }
 
     public struct State : IPredictedData<State>
