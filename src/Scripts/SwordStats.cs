@@ -173,8 +173,8 @@ public class SwordStats : PredictedIdentity<SwordStats.State> {
         if (formatted.EndsWith(".0"))
             formatted = formatted.Replace(".0", "");
 
-        var damageColor = swordRarityData.gradient.Evaluate(Mathf.InverseLerp(swordRarityData.attackSpeedRarityMin, swordRarityData.attackSpeedRarityMax, currentState.attackSpeed));
-        return $"Attack Speed: <color=#{ColorUtility.ToHtmlStringRGB(damageColor)}>{formatted}";
+        var attackSpeedColor = swordRarityData.gradient.Evaluate(Mathf.InverseLerp(swordRarityData.attackSpeedRarityMin, swordRarityData.attackSpeedRarityMax, currentState.attackSpeed));
+        return $"Attack Speed: <color=#{ColorUtility.ToHtmlStringRGB(attackSpeedColor)}>{formatted}";
     }
 
     public string GetRangeString()
@@ -184,8 +184,8 @@ public class SwordStats : PredictedIdentity<SwordStats.State> {
         if (formatted.EndsWith(".0"))
             formatted = formatted.Replace(".0", "");
 
-        var damageColor = swordRarityData.gradient.Evaluate(Mathf.InverseLerp(swordRarityData.rangeRarityMin, swordRarityData.rangeRarityMax, currentState.range));
-        return $"Range: <color=#{ColorUtility.ToHtmlStringRGB(damageColor)}>{formatted}";
+        var rangeColor = swordRarityData.gradient.Evaluate(Mathf.InverseLerp(swordRarityData.rangeRarityMin, swordRarityData.rangeRarityMax, currentState.range));
+        return $"Range: <color=#{ColorUtility.ToHtmlStringRGB(rangeColor)}>{formatted}";
     }
 
     public float GetDurabilitySliderAmount()
@@ -205,8 +205,8 @@ public class SwordStats : PredictedIdentity<SwordStats.State> {
         if (formatted.EndsWith(".0"))
             formatted = formatted.Replace(".0", "");
 
-        var damageColor = swordRarityData.gradient.Evaluate(Mathf.InverseLerp(swordRarityData.durabilityRarityMin, swordRarityData.durabilityRarityMax, currentState.durability));
-        return $"Durability: <color=#{ColorUtility.ToHtmlStringRGB(damageColor)}>{formatted}";
+        var durabilityColor = swordRarityData.gradient.Evaluate(Mathf.InverseLerp(swordRarityData.durabilityRarityMin, swordRarityData.durabilityRarityMax, currentState.durability));
+        return $"Durability: <color=#{ColorUtility.ToHtmlStringRGB(durabilityColor)}>{formatted}";
     }
 
     public string GetEdgeRetentionString()
@@ -216,8 +216,8 @@ public class SwordStats : PredictedIdentity<SwordStats.State> {
         if (formatted.EndsWith(".0"))
             formatted = formatted.Replace(".0", "");
 
-        var damageColor = swordRarityData.gradient.Evaluate(Mathf.InverseLerp(swordRarityData.edgeRetentionRarityMin, swordRarityData.edgeRetentionRarityMax, currentState.edgeRetention));
-        return $"Edge Retention: <color=#{ColorUtility.ToHtmlStringRGB(damageColor)}>{formatted}";
+        var edgeRetentionColor = swordRarityData.gradient.Evaluate(Mathf.InverseLerp(swordRarityData.edgeRetentionRarityMin, swordRarityData.edgeRetentionRarityMax, currentState.edgeRetention));
+        return $"Edge Retention: <color=#{ColorUtility.ToHtmlStringRGB(edgeRetentionColor)}>{formatted}";
     }
 
     private float GetDamage()
