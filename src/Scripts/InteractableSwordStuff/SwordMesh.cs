@@ -189,22 +189,22 @@ public class SwordMesh : PredictedIdentity<SwordMesh.State>
             var centerPointToRightEdgePoint = new Vector3(point.x, point.y, centeredHeight + distance);
             var centerPointToLeftEdgePoint = new Vector3(point.x, point.y, centeredHeight - distance);
 
-            var vertexToLinePositionRight = Vector3.Distance(localVertex, centerPointToLeftEdgePoint);
-            var worldVertexTrueNeg = transform.TransformPoint(centerPointToLeftEdgePoint);
+            var vertexToEdgePointDistance = Vector3.Distance(localVertex, centerPointToLeftEdgePoint);
+            var worldEdgePoint = transform.TransformPoint(centerPointToLeftEdgePoint);
 
             if (isVertexAboveCenter)
             {
-                vertexToLinePositionRight = Vector3.Distance(localVertex, centerPointToRightEdgePoint);
-                worldVertexTrueNeg = transform.TransformPoint(centerPointToRightEdgePoint);
+                vertexToEdgePointDistance = Vector3.Distance(localVertex, centerPointToRightEdgePoint);
+                worldEdgePoint = transform.TransformPoint(centerPointToRightEdgePoint);
             }
             
             var isJointArea = vertexColors[i].b < 0.1f;
             
             // Check the distance between hit point and current vertex.
-            if (vertexToLinePositionRight <= radius)
+            if (vertexToEdgePointDistance <= radius)
             {
-                var distFalloff = (1f - Mathf.Clamp01(vertexToLinePositionRight / radius)) * currentSwordHeat * strength;
-                var worldVertexDir = worldVertexTrueNeg - worldVertex;
+                var distFalloff = (1f - Mathf.Clamp01(vertexToEdgePointDistance / radius)) * currentSwordHeat * strength;
+                var worldVertexDir = worldEdgePoint - worldVertex;
                 
                 var worldVertexOffset = -worldVertexDir.normalized * distFalloff;
                 
