@@ -10,7 +10,7 @@ public class interactableSlimeBall : PredictedIdentity<interactableSlimeBall.Sta
     public static readonly float SpeedMultiplier = 0.1f;
     [SerializeField] GameObject splat;
     [SerializeField] GameObject label;
-    SphereCollider meshCollider;
+    SphereCollider sphereCollider;
     InteractableItem interactableItem;
 
     protected override void LateAwake()
@@ -90,9 +90,9 @@ public class interactableSlimeBall : PredictedIdentity<interactableSlimeBall.Sta
             return;
         }
 
-        if (meshCollider == null)
+        if (sphereCollider == null)
         {
-            meshCollider = GetComponent<SphereCollider>();
+            sphereCollider = GetComponent<SphereCollider>();
         }
 
         if (interactableItem == null)
@@ -102,7 +102,7 @@ public class interactableSlimeBall : PredictedIdentity<interactableSlimeBall.Sta
 
         label.transform.position = Vector3.Lerp(
             label.transform.position,
-            meshCollider.bounds.center + Vector3.up * 0.7f, 5.0f * Time.deltaTime
+            sphereCollider.bounds.center + Vector3.up * 0.7f, 5.0f * Time.deltaTime
         );
 
         Vector3 scale = Vector3.Distance(Camera.main.transform.position, transform.position) <= 8 && interactableItem.IsHeld(interactableItem.currentState) == false ? Vector3.one * 0.00015f : Vector3.zero;

@@ -15,14 +15,14 @@ public class InteractableMushroom : PredictedIdentity<InteractableMushroom.Input
 
     private TimerModule eatTimer;
 
-    private SphereCollider meshCollider;
+    private SphereCollider sphereCollider;
 
     protected override void LateAwake()
     {
         eatTimer = new TimerModule(this);
         eatTimer.onTimerEnded += StartEatMushroomNormal;
         interactableItem = GetComponent<InteractableItem>();
-        meshCollider = GetComponent<SphereCollider>();
+        sphereCollider = GetComponent<SphereCollider>();
         interactable = GetComponent<Interactable>();
         interactable.Interaction += StartEatMushroomFromGround;
     }
@@ -30,7 +30,7 @@ public class InteractableMushroom : PredictedIdentity<InteractableMushroom.Input
     public override void OnViewOwnerChanged(PlayerID? oldOwner, PlayerID? newOwner)
     {
         interactableItem = GetComponent<InteractableItem>();
-        meshCollider = GetComponent<SphereCollider>();
+        sphereCollider = GetComponent<SphereCollider>();
         interactable = GetComponent<Interactable>();
     }
 
@@ -53,9 +53,9 @@ public class InteractableMushroom : PredictedIdentity<InteractableMushroom.Input
     {
         if (!label) { return; }
 
-        if (meshCollider == null)
+        if (sphereCollider == null)
         {
-            meshCollider = GetComponent<SphereCollider>();
+            sphereCollider = GetComponent<SphereCollider>();
         }
 
         if (interactableItem == null)
@@ -63,7 +63,7 @@ public class InteractableMushroom : PredictedIdentity<InteractableMushroom.Input
             interactableItem = GetComponent<InteractableItem>();
         }
         
-        label.transform.position = Vector3.Lerp(label.transform.position, meshCollider.bounds.center + Vector3.up * 0.7f, 5f * Time.deltaTime);
+        label.transform.position = Vector3.Lerp(label.transform.position, sphereCollider.bounds.center + Vector3.up * 0.7f, 5f * Time.deltaTime);
         var targetScale = (Vector3.Distance(Camera.main.transform.position, transform.position) <= 8f && !interactableItem.IsHeld(interactableItem.currentState)) ? (Vector3.one * 0.003f) : Vector3.zero;
         label.transform.localScale = Vector3.Lerp(label.transform.localScale, targetScale, 5f * Time.deltaTime);
         label.SetActive(!interactableItem.IsHeld(interactableItem.currentState) && label.transform.localScale.magnitude > 0.0003f);
@@ -82,7 +82,7 @@ public class InteractableMushroom : PredictedIdentity<InteractableMushroom.Input
         EatStatusEffect();
         if (!predictionManager.isReplaying)
         {
-            var particle = Instantiate(consumeParticles, meshCollider.bounds.center, Quaternion.identity);
+            var particle = Instantiate(consumeParticles, sphereCollider.bounds.center, Quaternion.identity);
             UnityProxy.Destroy(particle.gameObject, 2f);
             AudioManager.instance.Play("Eat", particle.transform);
         }
