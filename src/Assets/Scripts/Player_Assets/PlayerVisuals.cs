@@ -441,7 +441,7 @@ public class PlayerVisuals : PredictedIdentity<PlayerVisuals.Input, PlayerVisual
 
     protected override void GetFinalInput(ref Input input)
     {
-        input.normalizedPitch = Mathf.InverseLerp(85, -85, playerCameraMovement.pitchDegrees);
+        input.normalizedPitch = Mathf.InverseLerp(PlayerCameraMovement.MaxPitch, PlayerCameraMovement.MinPitch, playerCameraMovement.pitchDegrees);
         input.directionInput = new Vector2(inputManager.horizontal, inputManager.vertical).normalized;
         input.sprintInput = inputManager.sprint;
     }
