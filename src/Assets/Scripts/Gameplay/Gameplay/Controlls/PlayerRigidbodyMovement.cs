@@ -136,8 +136,7 @@ public class PlayerRigidbodyMovement : PredictedIdentity<PlayerRigidbodyMovement
         if (isOwnerOrBeingSpectated && speedMushroomDisplay)
         {
             Vector3 targetScale = mushroomTimer.isTimerRunning ? Vector3.one : Vector3.zero;
-            var targetScale2 = speedMushroomDisplay.transform.localScale;
-            speedMushroomDisplay.transform.localScale = Vector3.Lerp(targetScale2, targetScale, 8f * Time.deltaTime);
+            speedMushroomDisplay.transform.localScale = Vector3.Lerp(speedMushroomDisplay.transform.localScale, targetScale, 8f * Time.deltaTime);
             speedMushroomDisplay.SetActive(speedMushroomDisplay.transform.localScale.magnitude > 0.1f);
         }
 

@@ -36,8 +36,7 @@ public class PlayerStamina : PredictedIdentity<PlayerStamina.State>
 
             // Animate the stamina mushroom indicator: show while mushroom regen timer is running
             Vector3 targetScale = mushroomRegenTimer.isTimerRunning ? Vector3.one : Vector3.zero;
-            var targetScale2 = staminaMushroomDisplay.transform.localScale;
-            staminaMushroomDisplay.transform.localScale = Vector3.Lerp(targetScale2, targetScale, 8f * Time.deltaTime);
+            staminaMushroomDisplay.transform.localScale = Vector3.Lerp(staminaMushroomDisplay.transform.localScale, targetScale, 8f * Time.deltaTime);
             staminaMushroomDisplay.SetActive(staminaMushroomDisplay.transform.localScale.magnitude > 0.1f);
         }
     }
