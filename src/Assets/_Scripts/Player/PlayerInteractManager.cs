@@ -450,7 +450,7 @@ public class PlayerInteractManager : PredictedIdentity<PlayerInteractManager.Inp
     
     public void UpdateChargeBar()
     {
-        bool isChargingThrow = IsHoldingItem(out bool isHoldingItem) && isHoldingItem && currentState.heldItem.GetIdentity<InteractableItem>(predictionManager).currentState.ChargingThrow;
+        bool isChargingThrow = IsHoldingItem(out bool isInteractableItem) && isInteractableItem && currentState.heldItem.GetIdentity<InteractableItem>(predictionManager).currentState.ChargingThrow;
         bool isChargingHammer = interactableHammer.currentState.ChargingHammer;
         throwChargeBar.gameObject.SetActive(isChargingThrow && currentState.heldItem.GetIdentity<InteractableItem>(predictionManager).currentState.ThrowChargeTime > 0.2f);
         hammerChargeBar.gameObject.SetActive(isChargingHammer && interactableHammer.currentState.HammerChargeTime > 0.01f);
