@@ -432,8 +432,8 @@ public class PlayerRigidbodyMovement : PredictedIdentity<PlayerRigidbodyMovement
                 }
                 if (!isOwner)
                 {
-                    var p2 = Instantiate(jumpParticles, groundedCheck.groundPoint + (Vector3.up * 0.1f), Quaternion.identity);
-                    Destroy(p2.gameObject, 2);
+                    var jumpP = Instantiate(jumpParticles, groundedCheck.groundPoint + (Vector3.up * 0.1f), Quaternion.identity);
+                    Destroy(jumpP.gameObject, 2);
                 }
             }
         }
