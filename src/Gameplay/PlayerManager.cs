@@ -205,20 +205,17 @@ public class PlayerManager : PredictedIdentity<PlayerManager.Input, PlayerManage
         
         public State Add(State a, State b)
         {
-            State res = a;
-            return res;
+            return a;
         }
         
         public State Negate(State a)
         {
-            State res = a;
-            return res;
+            return a;
         }
         
         public State Scale(State a, float b)
         {
-            State res = a;
-            return res;
+            return a;
         }
         
         public bool PurrEquals(State other)
@@ -245,20 +242,17 @@ public class PlayerManager : PredictedIdentity<PlayerManager.Input, PlayerManage
         
         public Input Add(Input a, Input b)
         {
-            Input res = a;
-            return res;
+            return a;
         }
         
         public Input Negate(Input a)
         {
-            Input res = a;
-            return res;
+            return a;
         }
         
         public Input Scale(Input a, float b)
         {
-            Input res = a;
-            return res;
+            return a;
         }
         
         public bool PurrEquals(Input other)

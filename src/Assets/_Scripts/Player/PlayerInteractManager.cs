@@ -512,20 +512,17 @@ public class PlayerInteractManager : PredictedIdentity<PlayerInteractManager.Inp
 
         public State Add(State a, State b)
         {
-            State result = a;
-            return result;
+            return a;
         }
 
         public State Negate(State a)
         {
-            State result = a;
-            return result;
+            return a;
         }
 
         public State Scale(State a, float b)
         {
-            State result = a;
-            return result;
+            return a;
         }
     }
 }

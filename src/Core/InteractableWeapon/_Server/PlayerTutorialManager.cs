@@ -58,20 +58,17 @@ public class PlayerTutorialManager : PredictedIdentity<PlayerTutorialManager.Sta
 
         public State Add(State a, State b)
         {
-            State c = a;
-            return c;
+            return a;
         }
 
         public State Negate(State a)
         {
-            State b = a;
-            return b;
+            return a;
         }
 
         public State Scale(State a, float b)
         {
-            State c = a;
-            return c;
+            return a;
         }
     }
 

@@ -232,20 +232,17 @@ public class PlayerCosmetics : PredictedIdentity<PlayerCosmetics.Input, PlayerCo
 
         public Input Add(Input a, Input b)
         {
-            Input output = a;
-            return output;
+            return a;
         }
 
         public Input Negate(Input a)
         {
-            Input output = a;
-            return output;
+            return a;
         }
 
         public Input Scale(Input a, float b)
         {
-            Input output = a;
-            return output;
+            return a;
         }
 
         public bool PurrEquals(Input other)
@@ -281,20 +278,17 @@ public class PlayerCosmetics : PredictedIdentity<PlayerCosmetics.Input, PlayerCo
 
         public State Add(State a, State b)
         {
-            State output = a;
-            return output;
+            return a;
         }
 
         public State Negate(State a)
         {
-            State output = a;
-            return output;
+            return a;
         }
 
         public State Scale(State a, float b)
         {
-            State output = a;
-            return output;
+            return a;
         }
 
         public bool PurrEquals(State other)
