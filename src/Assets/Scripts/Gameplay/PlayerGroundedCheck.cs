@@ -51,10 +51,9 @@ public class PlayerGroundedCheck : MonoBehaviour
             return;
         
         Vector3 offset = rb.position + Vector3.down * downOffset + Vector3.up * feetRadius;   
-        float radius = feetRadius;
         
         Gizmos.color = Color.green;
-        Gizmos.DrawWireSphere(offset, radius);
+        Gizmos.DrawWireSphere(offset, feetRadius);
     }
     
     public bool IsOnSteepSlope()
