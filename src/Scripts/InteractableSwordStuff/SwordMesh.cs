@@ -254,16 +254,16 @@ public class SwordMesh : PredictedIdentity<SwordMesh.State>
             
             var isPaintedThisFrame = vertexColors[i].r > 0.1f;
             
-            var distance2 = Vector3.Distance(vertex, centerPoint);
+            var distanceToCenter = Vector3.Distance(vertex, centerPoint);
             var extendedRadius = radius * 1f;
             
-            if (distance2 <= extendedRadius && isPaintedThisFrame)
+            if (distanceToCenter <= extendedRadius && isPaintedThisFrame)
             {
                 var isJointArea = vertexColors[i].b < 0.1f;
 
                 if (!isJointArea)
                 {
-                    var falloff = 1f - Mathf.Clamp01(distance2 / extendedRadius);
+                    var falloff = 1f - Mathf.Clamp01(distanceToCenter / extendedRadius);
                     
                     var deltaYStrength = Mathf.Clamp01(deltaYMoveFloat - 0.020f) * maxAddedHeight;
                     
