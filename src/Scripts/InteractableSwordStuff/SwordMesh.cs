@@ -184,7 +184,7 @@ public class SwordMesh : PredictedIdentity<SwordMesh.State>
             var worldVertex = transform.TransformPoint(localVertex);
             
             var isVertexAboveCenter = transform.TransformPoint(localVertex).y > transform.TransformPoint(centerPoint).y;
-            var worldCenterPointTransform = transform.TransformPoint(centerPoint);
+            var worldCenterPoint = transform.TransformPoint(centerPoint);
             
             var centerPointToRightEdgePoint = new Vector3(point.x, point.y, centeredHeight + distance);
             var centerPointToLeftEdgePoint = new Vector3(point.x, point.y, centeredHeight - distance);
@@ -218,13 +218,13 @@ public class SwordMesh : PredictedIdentity<SwordMesh.State>
                 
                 worldVertex += worldVertexOffset;
 
-                if (isVertexAboveCenter && !isJointArea && worldVertex.y <= worldCenterPointTransform.y + MinBladeThickness)
+                if (isVertexAboveCenter && !isJointArea && worldVertex.y <= worldCenterPoint.y + MinBladeThickness)
                 {
-                    worldVertex.y = worldCenterPointTransform.y + MinBladeThickness;
+                    worldVertex.y = worldCenterPoint.y + MinBladeThickness;
                 }
-                else if (!isVertexAboveCenter && !isJointArea && worldVertex.y >= worldCenterPointTransform.y - MinBladeThickness)
+                else if (!isVertexAboveCenter && !isJointArea && worldVertex.y >= worldCenterPoint.y - MinBladeThickness)
                 {
-                    worldVertex.y = worldCenterPointTransform.y - MinBladeThickness;
+                    worldVertex.y = worldCenterPoint.y - MinBladeThickness;
                 }   
 
                 localVertex = transform.InverseTransformPoint(worldVertex);
