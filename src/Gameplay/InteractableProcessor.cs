@@ -4,13 +4,8 @@ using Steamworks;
 using UnityEngine;
 using UnityEngine.UI;
 
-#region Component Metadata
-
 [RequireComponent(typeof(Interactable))]
 [RequireComponent(typeof(InteractableStationReferences))]
-
-#endregion
-
 public class InteractableProcessor : PredictedIdentity<InteractableProcessor.State>
 {
     [SerializeField] private float processingTime;
