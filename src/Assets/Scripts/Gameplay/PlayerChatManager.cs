@@ -79,7 +79,7 @@ public class PlayerChatManager : NetworkBehaviour
         
         DisableTyping();
         AudioManager.instance.Play("Button Click", inputField.transform.parent);
-        if(chatMessage.message != string.Empty && chatMessage.message != "")
+        if(chatMessage.message != string.Empty)
             ServerSendMessage(chatMessage);
     }
     
